@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brivizo.Tweening
+{
+    /// <summary>
+    /// Runs all child tweens at once and counts itself done when every child has raised its finish
+    /// callback.
+    /// </summary>
+    public class TweenParallel : TweenSequence, IBaseTween
+    {
+        private int finishedCount;
+
+        public TweenParallel(ITweenManager manager = null) : base(manager)
+        {
+        }
+
+        public override bool Tick(TimeSpan elapsedTime)
+        {
+            if (!started)
+            {
+                started = true;
+                InvokeStart();
+            }
+
+            // The children report completion through their finish callbacks; the elapsed time
+            // passed in here is never read.
+            bool isFinished = finishedCount >= Tweens.Count;
+            bool sequenceFinished = isFinished && repeats >= repeatCount && !Loops;
+
+            if (isFinished && !sequenceFinished)
+            {
+                // Start resets repeats to 0, so the value is computed first and restored after the
+                // restart.
+                var newRepeats = Loops ? 0 : (repeats + 1);
+                Start();
+                repeats = newRepeats;
+                return true;
+            }
+
+            if (sequenceFinished)
+            {
+                state = TweenState.Stopped;
+                InvokeFinish();
+            }
+
+            return sequenceFinished;
+        }
+
+        public override TweenSequence Add(IBaseTween tween)
+        {
+            Tweens.Add(tween);
+            // Each Add subscribes another counter, so adding the same tween twice makes it count
+            // twice towards completion.
+            tween.OnFinish(Finished);
+            return this;
+        }
+
+        private void Finished()
+        {
+            finishedCount++;
+        }
+
+        public override TweenSequence Start()
+        {
+            started = false;
+            ValidateSequence();
+            lastTime = TimeSpan.Zero;
+            repeats = 0;
+
+            foreach (var tween in Tweens)
+            {
+                if (tween.Manager == null && this.Manager != null)
+                {
+                    tween.ManagedBy(this.Manager);
+                }
+
+                tween.Start();
+            }
+
+            // Reset after the children start, because a child that finishes inside its own Start
+            // would otherwise be counted in the fresh run.
+            finishedCount = 0;
+            (Manager ?? Tween.RealTime).Add(this);
+            state = TweenState.Playing;
+            // Ticking at zero makes an empty group finish, or repeat, straight away.
+            Tick(TimeSpan.Zero);
+            return this;
+        }
+
+        IBaseTween IBaseTween.Start()
+        {
+            return Start();
+        }
+
+        public override void Cancel()
+        {
+            foreach (var tween in Tweens)
+            {
+                tween.Cancel();
+            }
+            (Manager ?? Tween.RealTime).Remove(this);
+            state = TweenState.Stopped;
+        }
+
+        public override void Pause()
+        {
+            foreach (var tween in Tweens)
+            {
+                tween.Pause();
+            }
+            (Manager ?? Tween.RealTime).Remove(this);
+            state = TweenState.Paused;
+        }
+
+        public override void Resume()
+        {
+            foreach (var tween in Tweens)
+            {
+                tween.Resume();
+            }
+            (Manager ?? Tween.RealTime).Resume(this, lastTime);
+            state = TweenState.Playing;
+        }
+    }
+}
