@@ -27,10 +27,10 @@ public static class CommandLineArguments
             @"""((\\""|[^""])*)""+|[^\s]+" : @"""([^""]*)""+|[^\s]+", Brivizo.Text.RegexFlags.Global);
         foreach (var match in regex.Match(arguments))
         {
-            if (!match.Value.IsNullOrEmpty(isTrimmed: true))
+            if (!match.Value.IsNullOrEmpty(trimWhiteSpace: true))
             {
                 string value;
-                if (!match.Groups[1].IsNullOrEmpty(isTrimmed: false))
+                if (!match.Groups[1].IsNullOrEmpty(trimWhiteSpace: false))
                 {
                     if (allowEscapedDoubleQuotes)
                         value = match.Groups[1].Replace("\\\"", "\"");

@@ -1,6 +1,5 @@
 using System;
 using Brivizo.Gui;
-using Brivizo.Numerics;
 using Brivizo.Text;
 
 namespace Brivizo.Gui

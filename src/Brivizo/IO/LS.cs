@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Brivizo.Numerics;
 using Brivizo.Serialization;
 using Brivizo.Text;
 

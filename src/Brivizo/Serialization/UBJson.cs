@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brivizo.Collections;
-using Brivizo.Extras;
-using Brivizo.Reflection;
 using Brivizo.Text;
 
 namespace Brivizo.Serialization
