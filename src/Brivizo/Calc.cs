@@ -665,11 +665,11 @@ namespace Brivizo {
                 return false;
             }
 
-            // In loose mode a first digit with nothing after it still fails. A first digit
-            // followed by a non-hex character returns that one digit.
+            // In loose mode a first digit at the end of the string, or followed by a non-hex
+            // character, returns that one digit.
             if ( offset + 1 >= str.Length ) {
-                number = 0;
-                return false;
+                number = (Byte) nibble;
+                return true;
             }
 
             var nibble2_ = CharHexToByte( str, offset + 1 );

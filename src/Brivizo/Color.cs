@@ -103,10 +103,9 @@ public readonly struct Color : IMappable<Color>, IMappable, IJsonStreamWriter {
     /// <param name="b">The blue component.</param>
     /// <param name="a">The alpha component.</param>
     public Color(int r, int g, int b, int a = 255) {
-        // r is stored without a mask, so it must already be within 0..255. A larger or negative r
-        // spills into the green, blue and alpha bytes. g, b and a are masked after shifting, so
-        // only their low byte survives: g = 300 keeps 300 & 0xFF = 44 as green.
-        packed = r;
+        // Each channel is masked, so only its low byte survives: g = 300 keeps 300 & 0xFF = 44 as
+        // green.
+        packed = r & 0xFF;
         // Shift binds tighter than &, so the value is shifted into place first and then cut down
         // to its byte. The uint cast keeps a negative input from sign-extending before the mask.
         packed |= (int)((uint)g << 8 & 0x00_00ff_00);
@@ -238,7 +237,7 @@ public readonly struct Color : IMappable<Color>, IMappable, IJsonStreamWriter {
     /// <param name="premultiplied">Whether the color is premultiplied, needed for certain color types.</param>
     /// <returns></returns>
     public Color Mix(Color col, double amount = 0.5, bool premultiplied = false)
-        => Lerp(this, col, amount, false);
+        => Lerp(this, col, amount, premultiplied);
 
     /// <summary>
     /// Linearly interpolates between two colors with the specified amount.

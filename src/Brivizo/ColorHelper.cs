@@ -14,14 +14,14 @@ public static class ColorHelper
 
     public static HdrColor Unmultiply(this HdrColor color)
     {
-        // Zero alpha is returned unchanged, which avoids dividing by zero. A divided result always
-        // has alpha 1.0.
+        // Zero alpha is returned unchanged, which avoids dividing by zero. A divided result keeps
+        // its alpha.
         if (Math.Abs(color.A) < epsilon || color.A == 1)
             return color;
 
         var mper = 1.0 / color.A;
 
-        return new HdrColor(color.R * mper, color.G * mper, color.B * mper, 1.0);
+        return new HdrColor(color.R * mper, color.G * mper, color.B * mper, color.A);
     }
 
     public static Color Unmultiply(this Color color)
@@ -36,9 +36,8 @@ public static class ColorHelper
 
     public static HdrColor HslToColor(Vector4 hsla, bool premultiply = false)
     {
-        // When premultiplying with zero lightness, the result is transparent black with alpha 0,
-        // whatever hsla.W holds.
-        if (Math.Abs(hsla.Z) < epsilon && premultiply)
+        // When premultiplying with zero alpha, the result is transparent black.
+        if (Math.Abs(hsla.W) < epsilon && premultiply)
             return new HdrColor(0, 0, 0, 0);
 
         double r, g, b;
@@ -178,7 +177,7 @@ public static class ColorHelper
 
     public static HdrColor HsvToColor(Vector4 hsva, bool premultiply = false)
     {
-        if (Math.Abs(hsva.Z) < epsilon && premultiply)
+        if (Math.Abs(hsva.W) < epsilon && premultiply)
             return new HdrColor(0, 0, 0, 0);
 
         double r, g, b;

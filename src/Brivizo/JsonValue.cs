@@ -309,12 +309,13 @@ public class JsonValue : IJsonStreamWriter, IConvertible, IEquatable<JsonValue>
 	/// <summary>creates a new JsonValue from a reference type</summary>
 	[Obsolete("Allocates, use ToJson before passing")]
 	public JsonValue(IMappable value) {
-		// A null mappable leaves structVal at 0 and objRef null. That makes the value the number
-		// 0, not JSON null.
+		// A null mappable gives JSON null, as the other reference-type constructors do.
 		if(value != null) {
 			JsonValue json = value.ToJson();
 			structVal = json.structVal;
 			objRef = json.objRef;
+		} else {
+			structVal = Double.NaN;
 		}
 	}
 	#endregion
@@ -1351,13 +1352,16 @@ public class JsonValue : IJsonStreamWriter, IConvertible, IEquatable<JsonValue>
 			}
 			return other.IsNull;
 		}
+		if(other.IsRefNull()) {
+			return false;
+		}
 		if(IsBool) {
 			if(!other.IsBool) {
 				return false;
 			}
 			return (IsTrue == other.IsTrue) || (IsFalse == other.IsFalse);
 		}
-		return structVal == other.structVal;
+		return other.objRef == null && structVal == other.structVal;
 	}
 
 	/// <summary>gets whether or not the json value is a byte type</summary>

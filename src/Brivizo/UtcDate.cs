@@ -57,7 +57,7 @@ namespace Brivizo
     {
       // The DateTime constructor throws ArgumentOutOfRangeException for an invalid date, for
       // example February 30.
-      this.value = new System.DateTime(year, month, day, hours, minutes, seconds, milliseconds, DateTimeKind.Utc).Ticks / TicksPerMillisecond;
+      this.value = TicksToMs(new System.DateTime(year, month, day, hours, minutes, seconds, milliseconds, DateTimeKind.Utc).Ticks);
     }
 
     public UtcDate FromJson(JsonValue json)
@@ -152,6 +152,12 @@ namespace Brivizo
       return new UtcDate(ticks / TicksPerMillisecond);
     }
 
+    /// <summary>
+    /// DateTime ticks need more bits than a double holds, so whole milliseconds are divided out
+    /// as a long first; otherwise a date can land just below its millisecond and print one less.
+    /// </summary>
+    private static double TicksToMs(long ticks) => ticks / 10000 + ticks % 10000 / TicksPerMillisecond;
+
     private static double ParseValue(string dateStr)
     {
       System.DateTime date;
@@ -162,7 +168,7 @@ namespace Brivizo
       }
       // Returns milliseconds counted from 0001-01-01 UTC (DateTime ticks / 10000), not from the
       // Unix epoch; every other member uses the same origin.
-      return date.ToUniversalTime().Ticks / TicksPerMillisecond;
+      return TicksToMs(date.ToUniversalTime().Ticks);
     }
     public static UtcDate Parse(string dateStr)
     {
@@ -172,7 +178,7 @@ namespace Brivizo
         // Fallback to http date parsing
         if (!System.DateTime.TryParseExact(dateStr, "ddd, dd MMM yyyy HH':'mm':'ss 'GMT'zzz", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date)) { throw new FormatException("The string was not recognized as a valid UtcDate."); }
       }
-      return FromTicks(date.ToUniversalTime().Ticks);
+      return new UtcDate(TicksToMs(date.ToUniversalTime().Ticks));
     }
     public static bool TryParse(string dateStr, out UtcDate date)
     {
@@ -185,7 +191,7 @@ namespace Brivizo
       }
       if (valid)
       {
-        date = FromTicks(dateTime.ToUniversalTime().Ticks);
+        date = new UtcDate(TicksToMs(dateTime.ToUniversalTime().Ticks));
       }
       else
       {
@@ -195,7 +201,7 @@ namespace Brivizo
 
       return valid;
     }
-    public static UtcDate Now { get { return UtcDate.FromTicks(System.DateTime.UtcNow.Ticks); } }
+    public static UtcDate Now { get { return new UtcDate(TicksToMs(System.DateTime.UtcNow.Ticks)); } }
 
     /// <summary>
     /// Equality compares the doubles exactly, so dates differing by a fraction of a millisecond are

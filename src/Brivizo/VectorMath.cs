@@ -86,6 +86,10 @@ namespace Brivizo
                 axis = Vector3.Cross(-up, vector);
                 angle = (float)Math.Acos(Vector3.Dot(-up, vector));
             }
+            // The cross product is sin(angle) long; the rotation needs a unit axis.
+            var axisLength = Math.Sqrt(Vector3.Dot(axis, axis));
+            if (axisLength > 0)
+                axis = axis / axisLength;
             return Matrix4.CreateFromAxisAngle(axis, angle);
         }
     }

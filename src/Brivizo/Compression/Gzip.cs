@@ -122,8 +122,9 @@ namespace Brivizo.Compression
 			if(IsGZip(data, offset))
 			{
 				// The GZip trailer holds the uncompressed size modulo 2^32 in its last four bytes,
-				// little-endian. The length must cover the whole member, and sizes of 2 GiB or
-				// more read as negative.
+				// little-endian. The length must cover the whole member (zero or less means to the
+				// end of the data, as in the constructor), and sizes of 2 GiB or more read as negative.
+				if(length <= 0) length = data.Length - offset;
 				return BinConverter.ToInt32(data, offset + length - 4, Endian.Little);
 			}
 			return -1;

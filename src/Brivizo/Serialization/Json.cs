@@ -407,7 +407,7 @@ namespace Brivizo.Serialization
                 // The search starts one past the previous newline, so a newline at index 0 is
                 // never counted, and col on line 1 is measured from index 0.
                 if (pos - previous > 0)
-                    next = json.IndexOf('\n', previous + 1, Math.Min(pos - previous, json.Length - previous - 1));
+                    next = json.IndexOf('\n', previous + 1, Math.Min(pos - previous - 1, json.Length - previous - 1));
                 else next = -1;
                 if (next == -1)
                     done = true;
@@ -658,7 +658,7 @@ namespace Brivizo.Serialization
                 if (val.IsInt)
                     str.AppendNonAlloc((int)val);
                 else
-                    str.Append(val.ToString(quoteStrings: true, escapeStrings: false));
+                    str.Append(val.ToString(stringify: true));
             }
             else
             {
@@ -722,7 +722,7 @@ namespace Brivizo.Serialization
                 }
                 Indent(str, indent, space);
                 str.Append("\"");
-                // Keys are written without escaping, the same as string values.
+                // Keys are written without escaping.
                 str.Append(pair.Key);
                 str.Append("\"");
                 str.Append(space > 0 ? ": " : ":");

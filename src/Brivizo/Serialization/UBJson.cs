@@ -578,6 +578,7 @@ namespace Brivizo.Serialization
         /// </summary>
         public static void ToBinary(JsonValue json, System.IO.Stream stream, UBJSettings settings)
         {
+            settings = settings ?? UBJSettings.Default;
             // leaveOpen keeps the caller's stream usable after the writer is disposed.
             using (BinDataStreamWriter binary_writer = new BinDataStreamWriter(stream, settings.Endian, leaveOpen: true))
             {

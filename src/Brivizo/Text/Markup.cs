@@ -152,9 +152,9 @@ namespace Brivizo.Text
 				if (str[i] == Markup.StartChar)
 				{
 					MarkupTag t = Read(str, i);
-					// i + t.Length reaches one past the tag's last char, so the position just
-					// after a tag also counts as in markup.
-					if (t != null && i + t.Length >= index)
+					// i + t.Length is one past the tag's last char, so the position just after a
+					// tag is not in markup.
+					if (t != null && i + t.Length > index)
 					{
 						tag = t;
 						return true;
@@ -197,6 +197,7 @@ namespace Brivizo.Text
 					if ((t = Read(str, i)) != null)
 					{
 						list.Add(t);
+						i += t.Length - 1;
 					}
 				}
 			}
@@ -315,14 +316,14 @@ namespace Brivizo.Text
 			return null;
 		}
 
-		private static void MarkupToCode(string str, StringBuilder cpy, ref int i, ref int last, string code)
+		private static void MarkupToCode(string str, StringBuilder cpy, ref int i, ref int last, string code, int length = 3)
 		{
 			if (i - last > 0) cpy.Append(str, last, i - last);
 			cpy.Append(code);
 
-			// i moves to the last char of the three-char "^m?" sequence. The loop's i++ then
-			// resumes right after it, and last marks where copying of plain text resumes.
-			i += 2;
+			// i moves to the last char of the "^m?" sequence (length 5 for "^mxNN"). The loop's
+			// i++ then resumes right after it, and last marks where copying of plain text resumes.
+			i += length - 1;
 			last = i + 1;
 		}
 
@@ -411,9 +412,9 @@ namespace Brivizo.Text
 				int end = index + length;
 				for (int i = index; i < end; i++)
 				{
-					// "^^" is an escaped caret and "^m" starts a tag. The i + 2 bound means a '^'
-					// among the last two chars is always left as is.
-					if (str[i] == '^' && i + 2 < str.Length)
+					// "^^" is an escaped caret and "^m" starts a tag. A '^' that is the last char
+					// is left as is.
+					if (str[i] == '^' && i + 1 < str.Length)
 					{
 						if (str[i + 1] == '^')
 						{
@@ -424,7 +425,7 @@ namespace Brivizo.Text
 							i++;
 							last = i + 1;
 						}
-						else if (str[i + 1] == 'm')
+						else if (str[i + 1] == 'm' && i + 2 < str.Length)
 						{
 							switch (str[i + 2])
 							{
@@ -451,7 +452,7 @@ namespace Brivizo.Text
 										}
 										else if ((t.Value >= 0 && t.Value <= 7) || (t.Value >= 64 && t.Value <= 73))
 										{
-											MarkupToCode(str, cpy, ref i, ref last, Markup.Write((MarkupType)t.Value));
+											MarkupToCode(str, cpy, ref i, ref last, Markup.Write((MarkupType)t.Value), 5);
 										}
 									}
 									continue;

@@ -531,30 +531,30 @@ namespace Brivizo.Text
 
 			// Closes whatever markup left open before the default elements from BeginBody, in the
 			// opposite order to how those were opened.
-			if (boldOpen)
+			if (color != null)
 			{
-				cpy.Append("</b>");
-				boldOpen = false;
-			}
-			if (italicOpen)
-			{
-				cpy.Append("</i>");
-				italicOpen = false;
-			}
-			if (underlineOpen)
-			{
-				cpy.Append("</u>");
-				underlineOpen = false;
+				cpy.Append("</span>");
+				color = null;
 			}
 			if (size != null)
 			{
 				cpy.Append("</font>");
 				size = null;
 			}
-			if (color != null)
+			if (underlineOpen)
 			{
-				cpy.Append("</span>");
-				color = null;
+				cpy.Append("</u>");
+				underlineOpen = false;
+			}
+			if (italicOpen)
+			{
+				cpy.Append("</i>");
+				italicOpen = false;
+			}
+			if (boldOpen)
+			{
+				cpy.Append("</b>");
+				boldOpen = false;
 			}
 
 			// Mirrors BeginBody in reverse: span, font, u, i, b.
@@ -674,7 +674,7 @@ namespace Brivizo.Text
 				if (formatting.Italic)
 				{ cpy.Append("\\i "); }
 				if (formatting.Underline)
-				{ cpy.Append("\\u "); }
+				{ cpy.Append("\\ul "); }
 				cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size));
 				// \cf1 is the default colour placed first in the table; \cf0 is the auto colour.
 				cpy.Append(hasDefaultColor ? "\\cf1 " : "\\cf0 ");
@@ -705,7 +705,7 @@ namespace Brivizo.Text
 					if (formatting.Italic)
 					{ cpy.Append("\\i "); }
 					if (formatting.Underline)
-					{ cpy.Append("\\u "); }
+					{ cpy.Append("\\ul "); }
 					cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size));
 				}
 				cpy.Append(hasDefaultColor ? "\\cf1 " : "\\cf0 ");
@@ -716,7 +716,7 @@ namespace Brivizo.Text
 			if (markup.Italic)
 			{ cpy.Append(markup.Reset ? "\\i0 " : "\\i "); }
 			if (markup.Underline)
-			{ cpy.Append(markup.Reset ? "\\u0 " : "\\u "); }
+			{ cpy.Append(markup.Reset ? "\\ul0 " : "\\ul "); }
 			if (markup.IsColor && (markup.Color != null || markup.Reset))
 			{ if (markup.Reset)
 				{
@@ -855,8 +855,8 @@ namespace Brivizo.Text
 			if (IsColor)
 			{ return Markup.Color(Color); }
 			// Only the low three bits (bold, italic, underline) are kept, plus 64 when Reset is
-			// set. The clamp limits the value to 0..7 rather than masking it.
-			return Markup.Write((MarkupType)(Calc.Clamp((int)Type, 0, 7) | (Reset ? 64 : 0)));
+			// set.
+			return Markup.Write((MarkupType)(((int)Type & 7) | (Reset ? 64 : 0)));
 		}
 
 		/// <summary>

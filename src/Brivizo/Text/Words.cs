@@ -93,10 +93,10 @@ namespace Brivizo.Text
                     case '\n':
                     case '\t':
                     case ' ':
-                    // A hyphen and the ideographic space end the preceding run and stand as their
-                    // own one-character run, which gives a break point after a hyphen.
+                    // A hyphen ends the preceding run and stands as its own one-character run,
+                    // which gives a break point after a hyphen. The ideographic space is kana and
+                    // is split off by the check below.
                     case '-':
-                    case '\u3000':
                         if (i - start > 0)
                             matches.Add(i - start);
                         matches.Add(1);

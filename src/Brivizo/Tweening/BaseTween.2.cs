@@ -61,10 +61,10 @@ namespace Brivizo.Tweening
 			progress = d;
 			if (tick != null) tick(val);
 			// Callbacks run after Value is written, so they see the new value. finish runs only on
-			// the tick that reaches 1.
-			bool complete = d >= 1;
+			// the first tick that reaches 1.
+			bool complete = d >= 1, first = complete && state != TweenState.Stopped;
 			if (complete) state = TweenState.Stopped;
-			if (complete && finish != null) finish();
+			if (first && finish != null) finish();
 			return complete;
 		}
 

@@ -86,9 +86,9 @@ public class TweenPause : ITween
         // Time past the delay; it stays zero or negative while the delay has not yet run out.
         var cur = elapsedTime - delay;
 
-        // A tick at or before the end of the delay sets progress to 1. Later ticks take it from
-        // duration divided by the time past the delay.
-        progress = cur <= TimeSpan.Zero ? 1 : duration.Divide(cur);
+        // Progress is the time past the delay over the duration, clamped to 0..1 (a zero
+        // duration gives 1), as BaseTween computes it.
+        progress = duration <= TimeSpan.Zero ? 1 : Calc.Clamp(cur.Divide(duration), 0, 1d);
 
         // The pause ends once the elapsed time reaches the delay plus the duration. With a 1 s
         // delay and a 2 s duration, a tick at 3 s or later ends it.
@@ -267,10 +267,11 @@ public class TweenPause : ITween
 
     IBaseTween IBaseTween.Start()
     {
-        // Ticking at zero before Start fires the start callbacks and sets the progress at once.
-        // Start then clears the flag, so the first managed tick fires them again.
+        // Start resets the run state first; the zero tick then fires the start callbacks and sets
+        // the progress at once, as BaseTween.Start does.
+        Start();
         Tick(TimeSpan.Zero);
-        return Start();
+        return this;
     }
     #endregion
 

@@ -190,7 +190,7 @@ namespace System.Reflection {
         }
 
         public static MethodInfo GetMethod(this Type type, string name, bool ignoreCase) {
-            var bindingAttr = BindingFlags.Default;
+            var bindingAttr = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 
             if (ignoreCase)
                 bindingAttr |= BindingFlags.IgnoreCase;

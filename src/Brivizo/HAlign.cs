@@ -1,0 +1,12 @@
+namespace Brivizo;
+
+
+/// <summary>
+/// Horizontal alignment of text, as held by TextAlign.
+/// </summary>
+public enum HAlign
+{
+    Left,
+    Center,
+    Right
+}

@@ -1,0 +1,7 @@
+namespace Brivizo
+{
+	public enum PlatformType
+	{
+		Native
+	}
+}

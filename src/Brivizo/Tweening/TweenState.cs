@@ -1,0 +1,11 @@
+namespace Brivizo.Tweening
+{
+	public enum TweenState
+	{
+		Inactive,
+		Ready,
+		Playing,
+		Paused,
+		Stopped
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableColor : ITweenable
+	{
+		HdrColor Color { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableOpacity : ITweenable
+	{
+		double Opacity { get; set; }
+	}
+}

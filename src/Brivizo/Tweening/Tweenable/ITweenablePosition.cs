@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenablePosition : ITweenable
+	{
+		Vector2 Position { get; set; }
+	}
+}

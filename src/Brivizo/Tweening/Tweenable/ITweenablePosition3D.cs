@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenablePosition3D : ITweenable
+	{
+		Vector3 Position { get; set; }
+	}
+}

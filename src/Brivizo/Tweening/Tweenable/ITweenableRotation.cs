@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableRotation : ITweenable
+	{
+		float Rotation { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableScale : ITweenable
+	{
+		Vector2 Scale { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableScaleXYZ : ITweenableScaleXY
+	{
+		double ScaleZ { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableSize : ITweenable
+	{
+		SizeF Size { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brivizo.Tweening.Tweenable
+{
+	public interface ITweenableXYZ : ITweenableXY
+	{
+		double Z { get; set; }
+	}
+}
