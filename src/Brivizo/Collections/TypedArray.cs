@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -42,6 +43,42 @@ namespace Brivizo.Collections
 		IEnumerator IEnumerable.GetEnumerator()
 		{
 			return GetEnumerator();
+		}
+	}
+
+	/// <summary>
+	/// The typed arrays' shared storage: a real array of the element type.
+	/// </summary>
+	public abstract class TypedArray<T> : TypedArray where T : struct
+	{
+		protected T[] data;
+
+		protected TypedArray(int length)
+		{
+			data = new T[length];
+		}
+
+		public T this[int index]
+		{
+			get { return data[index]; }
+			set { data[index] = value; }
+		}
+
+		public override int Length => data.Length;
+
+		public override object UnderlyingObject => data;
+
+		public override object GetValue(int index)
+		{
+			return data[index];
+		}
+
+		public override void Resize(int length, bool keepValues)
+		{
+			if (keepValues)
+				Array.Resize(ref data, length);
+			else
+				data = new T[length];
 		}
 	}
 }
