@@ -26,7 +26,7 @@ namespace Brivizo
         }
 
         /// <summary>
-        /// Creates a buffer of length zero bytes.
+        /// Creates a buffer of length bytes, all zero.
         /// </summary>
         public BinaryData(int length)
         {

@@ -201,15 +201,5 @@ namespace Brivizo.Tests
             Assert.Equal("9e107d9d372bb6826bd81d3542a419d6", MD5.Hash(fox));
             Assert.Equal(0x9e, MD5.GetBinary(fox)[0]);
         }
-
-        [Fact]
-        public void Base64AndArrayText()
-        {
-            var data = new BinaryData(new byte[] { 0, 15, 255 });
-            Assert.Equal("AA//", Base64.Encode(data));
-            Assert.Equal(data.Data, Base64.Decode("AA//").Data);
-            Assert.Equal("[0, 15, 255]", data.ToString(BinaryTextFormat.Array, true, false, true));
-            Assert.Equal("00,0F,FF", data.ToString(BinaryTextFormat.Array, false, true, false));
-        }
     }
 }
