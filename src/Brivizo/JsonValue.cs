@@ -1222,15 +1222,15 @@ public class JsonValue : IJsonStreamWriter, IConvertible, IEquatable<JsonValue>
 						i++;
 						continue;
 					}
-					// Keys are written without escaping. Values are written recursively with the
+					// Keys are escaped like string values. Values are written recursively with the
 					// same truncation.
-					builder.AppendFormat("{2}\"{0}\":{1}", kvp.Key, kvp.Value.ToString(true, truncate), first ? "" : ",");
+					builder.AppendFormat("{2}\"{0}\":{1}", kvp.Key.Escape(StringEscapeStyle.Json), kvp.Value.ToString(true, truncate), first ? "" : ",");
 					first = false;
 					i++;
 				}
 			} else {
 				foreach(var kvp in dict) {
-					builder.AppendFormat("{2}\"{0}\":{1}", kvp.Key, kvp.Value.ToString(true, truncate), first ? "" : ",");
+					builder.AppendFormat("{2}\"{0}\":{1}", kvp.Key.Escape(StringEscapeStyle.Json), kvp.Value.ToString(true, truncate), first ? "" : ",");
 					first = false;
 				}
 			}

@@ -39,6 +39,18 @@ namespace Brivizo.Tests
         }
 
         [Fact]
+        public void KeysAreEscaped()
+        {
+            var v = Json.Parse("{\"a\\\"b\":1,\"c\\nd\":2}");
+            string text = Json.Stringify(v, 0);
+            Assert.Equal("{\"a\\\"b\":1,\"c\\nd\":2}", text);
+            Assert.Equal(text, v.ToString(true));
+            var back = Json.Parse(text);
+            Assert.Equal(1, (int)back["a\"b"]);
+            Assert.Equal(2, (int)back["c\nd"]);
+        }
+
+        [Fact]
         public void BuildAndReadJsonValue()
         {
             var v = JsonValue.Dict;

@@ -722,8 +722,7 @@ namespace Brivizo.Serialization
                 }
                 Indent(str, indent, space);
                 str.Append("\"");
-                // Keys are written without escaping.
-                str.Append(pair.Key);
+                str.Append(pair.Key.Escape(StringEscapeStyle.Json));
                 str.Append("\"");
                 str.Append(space > 0 ? ": " : ":");
                 JsonValueToString(str, pair.Value, ref indent, space);
