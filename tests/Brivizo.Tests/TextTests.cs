@@ -132,6 +132,14 @@ namespace Brivizo.Tests
         }
 
         [Fact]
+        public void ResetsSwitchOffWhatWasOn()
+        {
+            Assert.Equal("<b><i>X</i></b>Y",
+                Markup.ToHtml(Markup.Write(MarkupType.BoldItalic) + "X" + Markup.Write(MarkupType.BoldItalic | MarkupType.Reset) + "Y"));
+            Assert.EndsWith("\\b a\\b0 \\i0 \\ul0 \\cf0 b}", Markup.ToRtf(Markup.Bold() + "a" + Markup.Reset + "b"));
+        }
+
+        [Fact]
         public void LocalizableHtmlBothWays()
         {
             var html = Markup.ToLocalizableHtml("1<2" + Markup.Bold() + "b\nc");

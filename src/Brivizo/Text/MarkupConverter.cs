@@ -485,20 +485,20 @@ namespace Brivizo.Text
 			}
 			else
 			{
-				if (markup.Bold && boldOpen)
+				if (markup.Underline && underlineOpen)
 				{
-					cpy.Append("</b>");
-					boldOpen = false;
+					cpy.Append("</u>");
+					underlineOpen = false;
 				}
 				if (markup.Italic && italicOpen)
 				{
 					cpy.Append("</i>");
 					italicOpen = false;
 				}
-				if (markup.Underline && underlineOpen)
+				if (markup.Bold && boldOpen)
 				{
-					cpy.Append("</u>");
-					underlineOpen = false;
+					cpy.Append("</b>");
+					boldOpen = false;
 				}
 				// A reset closes the markup-opened element no matter which size or colour it
 				// carried; the defaults from BeginBody stay in effect.
@@ -694,20 +694,15 @@ namespace Brivizo.Text
 			StringBuilder cpy, string str, int index, int length, Formatting formatting, TextAlign? align
 		)
 		{
-			// RTF has no open/close pairs, so a full reset re-emits the default formatting. Bold,
-			// italic or underline that the defaults don't include are not switched off here.
+			// RTF has no open/close pairs, so a full reset re-emits the default formatting and
+			// switches off bold, italic or underline that the defaults don't include.
 			if (markup.ResetAll)
 			{
+				cpy.Append(formatting != null && formatting.Bold ? "\\b " : "\\b0 ");
+				cpy.Append(formatting != null && formatting.Italic ? "\\i " : "\\i0 ");
+				cpy.Append(formatting != null && formatting.Underline ? "\\ul " : "\\ul0 ");
 				if (formatting != null)
-				{
-					if (formatting.Bold)
-					{ cpy.Append("\\b "); }
-					if (formatting.Italic)
-					{ cpy.Append("\\i "); }
-					if (formatting.Underline)
-					{ cpy.Append("\\ul "); }
-					cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size));
-				}
+				{ cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size)); }
 				cpy.Append(hasDefaultColor ? "\\cf1 " : "\\cf0 ");
 				return;
 			}
