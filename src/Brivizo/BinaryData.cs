@@ -217,7 +217,7 @@ namespace Brivizo
 
         /// <summary>
         /// Writes the bytes as text. For <see cref="BinaryTextFormat.Array" />: the bytes separated by commas,
-        /// e.g. "[1, 2, 255]" with brackets and spaces, "1,2,FF" in hex without them.
+        /// e.g. "[1, 2, 255]" with brackets and spaces, "01,02,FF" in hex without them.
         /// </summary>
         /// <param name="format">The text form.</param>
         /// <param name="brackets">Whether the list is enclosed in square brackets.</param>

@@ -908,7 +908,7 @@ namespace Brivizo {
 
         public static Double Log( Fix53 value, Double newbase ) {
             if ( newbase == 1 )
-                throw new ArgumentException( "Base value cannot be 0.", "newbase" );
+                throw new ArgumentException( "Base value cannot be 1.", "newbase" );
             var result = Log( value ) / Math.Log( newbase );
             return result != 0 ? result : 0;
         }
@@ -1008,6 +1008,8 @@ namespace Brivizo {
                 return value;
             if ( value.Raw == Fix53.MinusOne.Raw )
                 return new Fix53( Math.Pow( -1, exponent ), false );
+            if ( exponent < 0 )
+                return Fix53.One / PowFix( value, -exponent );
             switch ( exponent ) {
                 case 0:
                     return Fix53.One;

@@ -130,6 +130,9 @@ namespace Brivizo.Tests
             Assert.Equal(Fix53.One, Calc.PowFix(F(1.5), 0));
             Assert.Equal(Fix53.MinusOne, Calc.PowFix(Fix53.MinusOne, 3));
             Near(Math.E * Math.E, Calc.ExpFix(2), 4 * Step);
+            // A negative exponent gives the reciprocal of the positive power.
+            Assert.Equal(F(0.0625), Calc.PowFix(F(4), -2));
+            Near(1 / Math.E, Calc.ExpFix(-1), 4 * Step);
 
             Assert.Equal(F(2), Calc.Mod(F(-1), 3));
             Assert.Equal(F(-0.5), Calc.Mod(F(1.5), F(-2)));
@@ -261,6 +264,15 @@ namespace Brivizo.Tests
             Assert.Null(new RectanglePacker(20, 20, new List<Rectangle> { new Rectangle(0, 0, 5, 30) }).Pack());
             Assert.Throws<RectanglePackerException>(
                 () => new RectanglePacker(20, 20, new List<Rectangle> { new Rectangle(0, 0, 30, 5) }).Pack());
+
+            // A bin away from the origin packs as one at it, with positions relative to the bin.
+            var placed = new RectanglePacker(new Rectangle(100, 50, 64, 64), new List<Rectangle>
+            {
+                new Rectangle(0, 0, 30, 20), new Rectangle(0, 0, 20, 20),
+                new Rectangle(0, 0, 25, 10), new Rectangle(0, 0, 10, 10),
+            }).Pack();
+            Assert.Equal(new[] { new Rectangle(0, 0, 30, 20), new Rectangle(30, 0, 20, 20),
+                new Rectangle(0, 20, 25, 10), new Rectangle(50, 0, 10, 10) }, placed);
         }
     }
 }

@@ -157,8 +157,6 @@ namespace Brivizo.Compression
 					Rectangle templateRect = new Rectangle(0, rows[rows.Count - 1].Bottom, this.source.Width, kvp.Value.Height);
 					if(!parentRect.Contains(templateRect))
 						return null;
-					if(!source.Contains(templateRect))
-						return null;
 					rows.Add(templateRect);
 
 					// If the item does not fit in this row, we threw.
