@@ -268,6 +268,66 @@ namespace Brivizo.Tests
         }
 
         [Fact]
+        public void ZeroLengthPauseInSequenceSkipsNothing()
+        {
+            var m = new TweenManager();
+            var s = new Sprite();
+            int done = 0;
+            Tween.Sequence(m, Tween.Pause(0, m), s.Tween(m).ToX(10).Duration(1), s.Tween(m).ToY(10).Duration(1))
+                .OnFinish(_ => done++).Start();
+
+            At(m, 0.5);
+            Assert.Equal((5d, 0d), (s.X, s.Y));
+            At(m, 1.5);
+            Assert.InRange(s.Y, 4, 6);
+            Assert.Equal((10d, 0), (s.X, done));
+            At(m, 2.5);
+            Assert.Equal((10d, 1), (s.Y, done));
+        }
+
+        [Fact]
+        public void GroupPauseAndResumeLeaveAnEndedChildEnded()
+        {
+            var m = new TweenManager();
+            var s = new Sprite();
+            int done = 0, xDone = 0;
+            var group = Tween.Parallel(m, s.Tween(m).ToX(10).Duration(1), s.Tween(m).ToY(30).Duration(3))
+                .OnFinish(_ => done++).Start();
+            var t = new Sprite().Tween(m).ToX(10).DurationCurrent(1).OnFinishCurrent(() => xDone++)
+                .ToY(10).DurationCurrent(3).Start();
+
+            At(m, 1.5);
+            group.Pause();
+            t.Pause();
+            At(m, 2);
+            group.Resume();
+            t.Resume();
+            At(m, 2.5);
+            Assert.InRange(s.Y, 19, 21);
+            Assert.Equal(0, done);
+            At(m, 4);
+            Assert.Equal((30d, 1, 1), (s.Y, done, xDone));
+        }
+
+        [Fact]
+        public void FinishAfterAChildEndedFinishesItOnce()
+        {
+            var m = new TweenManager();
+            var s = new Sprite();
+            int waits = 0, done = 0, xDone = 0;
+            var seq = Tween.Sequence(m, Tween.WaitUntil(_ => true, m).OnFinish(() => waits++), s.Tween(m).ToY(10).Duration(1))
+                .OnFinish(_ => done++).Start();
+            At(m, 0.5);
+            seq.Finish();
+            Assert.Equal((10d, 1, 1), (s.Y, waits, done));
+
+            var t = s.Tween(m).ToX(10).Duration(1).OnFinish(_ => xDone++).Start();
+            At(m, 2);
+            t.Finish();
+            Assert.Equal((10d, 1), (s.X, xDone));
+        }
+
+        [Fact]
         public void UpdateDrivesGameAndRealTime()
         {
             var game = Tween.Double(Tween.GameTime);

@@ -15,6 +15,8 @@ namespace Brivizo.Tweening
 
 		ITweenManager Manager { get; }
 
+		TweenState State { get; }
+
 		IBaseTween OnFinish(Action callback);
 
 		IBaseTween OnStart(Action callback);

@@ -1743,8 +1743,10 @@ namespace Brivizo.Tweening
         /// </summary>
         public virtual void Pause()
         {
+            // A child that has already ended stays ended.
             foreach (var tween in tweens)
-                tween.Pause();
+                if (tween.State != TweenState.Stopped)
+                    tween.Pause();
 
             (manager ?? RealTime).Remove(this);
 
@@ -1757,7 +1759,8 @@ namespace Brivizo.Tweening
         public virtual void Resume()
         {
             foreach (var tween in tweens)
-                tween.Resume();
+                if (tween.State != TweenState.Stopped)
+                    tween.Resume();
 
             (manager ?? RealTime).Resume(this, lastTime);
 
@@ -1769,19 +1772,21 @@ namespace Brivizo.Tweening
         /// </summary>
         public virtual void Finish()
         {
-            // A stopped tween is first started so that it is registered and its children are
+            // An inactive tween is first started so that it is registered and its children are
             // initialised before they are forced to their end values. Without this, Finish on a
             // tween that has never started would finish children that have no start state.
-            if (state == TweenState.Stopped)
+            if (state == TweenState.Inactive)
                 Start();
+            bool ended = state == TweenState.Stopped;
 
             // Each child is forced to its end state. The finish callback then fires exactly once
-            // here, even though no further tick takes place.
+            // here, even though no further tick takes place, unless the tween had already ended.
             foreach (var tween in tweens)
                 tween.Finish();
 
             state = TweenState.Stopped;
-            finish?.Invoke(this);
+            if (!ended)
+                finish?.Invoke(this);
 
             (manager ?? RealTime).Remove(this);
         }

@@ -105,9 +105,11 @@ namespace Brivizo.Tweening
 
         public override void Pause()
         {
+            // A child that has already ended stays ended.
             foreach (var tween in Tweens)
             {
-                tween.Pause();
+                if (tween.State != TweenState.Stopped)
+                    tween.Pause();
             }
             (Manager ?? Tween.RealTime).Remove(this);
             state = TweenState.Paused;
@@ -117,7 +119,8 @@ namespace Brivizo.Tweening
         {
             foreach (var tween in Tweens)
             {
-                tween.Resume();
+                if (tween.State != TweenState.Stopped)
+                    tween.Resume();
             }
             (Manager ?? Tween.RealTime).Resume(this, lastTime);
             state = TweenState.Playing;

@@ -93,15 +93,16 @@ public class TweenPause : ITween
         // The pause ends once the elapsed time reaches the delay plus the duration. With a 1 s
         // delay and a 2 s duration, a tick at 3 s or later ends it.
         var done = elapsedTime >= duration + delay;
+        var first = done && state != TweenState.Stopped;
 
         if (done)
         {
             state = TweenState.Stopped;
         }
 
-        if (done)
+        if (first)
         {
-            // Finish callbacks run on every tick that reaches the end, not only the first one.
+            // Finish callbacks run only on the first tick that reaches the end, as BaseTween's do.
             finish?.Invoke();
         }
 

@@ -215,8 +215,9 @@ namespace Brivizo.Tweening
             foreach (var tween in Tweens)
             {
                 // Each child raising finish also runs NextTween, which can start later children
-                // before their own Finish is called.
-                tween.Finish();
+                // before their own Finish is called. A child that has already ended is left as it is.
+                if (tween.State != TweenState.Stopped)
+                    tween.Finish();
             }
 
             state = TweenState.Stopped;
