@@ -176,6 +176,13 @@ namespace Brivizo.Tests
             // A looping sequence that is not the last item can never let the next one run.
             var invalid = Tween.Sequence(m, Tween.Sequence(m, Tween.Pause(1, m)).Loop(), Tween.Pause(1, m));
             Assert.Throws<InvalidTweenSequenceException>(() => invalid.Start());
+
+            // An empty sequence that repeats or loops restarts on the next update, not inside its own Start.
+            Tween.Sequence(m).Loop().Start();
+            Tween.Sequence(m).Repeat(1).OnFinish(_ => done++).Start();
+            At(m, 6);
+            At(m, 7);
+            Assert.Equal(2, done);
         }
 
         [Fact]
@@ -195,6 +202,15 @@ namespace Brivizo.Tests
             At(m, 2);
             At(m, 2.5);
             Assert.Equal((10d, 10d, 1), (s.X, s.Y, done));
+
+            // A child that ends as it starts counts; an empty group repeats once an update and ends once.
+            int zeroDone = 0, emptyDone = 0, starts = 0;
+            Tween.Parallel(m, Tween.Pause(0, m), s.Tween(m).ToX(0).Duration(1)).OnFinish(_ => zeroDone++).Start();
+            Tween.Parallel(m).Repeat(2).OnStart(_ => starts++).OnFinish(_ => emptyDone++).Start();
+            Tween.Parallel(m).Loop().Start();
+            foreach (var t in new[] { 3, 3.5, 4 })
+                At(m, t);
+            Assert.Equal((0d, 1, 3, 1), (s.X, zeroDone, starts, emptyDone));
         }
 
         [Fact]

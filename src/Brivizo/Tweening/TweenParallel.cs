@@ -28,12 +28,14 @@ namespace Brivizo.Tweening
             bool isFinished = finishedCount >= Tweens.Count;
             bool sequenceFinished = isFinished && repeats >= repeatCount && !Loops;
 
-            if (isFinished && !sequenceFinished)
+            if (isFinished && !sequenceFinished && !restarting)
             {
                 // Start resets repeats to 0, so the value is computed first and restored after the
-                // restart.
+                // restart. A run that ends again at once restarts on the next tick.
                 var newRepeats = Loops ? 0 : (repeats + 1);
+                restarting = true;
                 Start();
+                restarting = false;
                 repeats = newRepeats;
                 return true;
             }
@@ -67,6 +69,9 @@ namespace Brivizo.Tweening
             ValidateSequence();
             lastTime = TimeSpan.Zero;
             repeats = 0;
+            // Reset before the children start, so a child that finishes inside its own Start is
+            // counted in the fresh run.
+            finishedCount = 0;
 
             foreach (var tween in Tweens)
             {
@@ -78,13 +83,12 @@ namespace Brivizo.Tweening
                 tween.Start();
             }
 
-            // Reset after the children start, because a child that finishes inside its own Start
-            // would otherwise be counted in the fresh run.
-            finishedCount = 0;
             (Manager ?? Tween.RealTime).Add(this);
             state = TweenState.Playing;
-            // Ticking at zero makes an empty group finish, or repeat, straight away.
-            Tick(TimeSpan.Zero);
+            // Ticking at zero makes an empty group finish, or repeat, straight away. A true result
+            // drops this registration, as the manager drops a tween whose tick returns true.
+            if (Tick(TimeSpan.Zero))
+                (Manager ?? Tween.RealTime).Remove(this);
             return this;
         }
 

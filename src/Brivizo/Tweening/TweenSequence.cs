@@ -14,6 +14,8 @@ namespace Brivizo.Tweening
 
         protected event Action<TweenSequence> finish, start;
         protected bool started;
+        // Set while a finished run restarts itself, so the zero tick of that Start cannot restart it again.
+        protected bool restarting;
 
 		private int sequenceIndex;
         protected int repeats;
@@ -48,13 +50,16 @@ namespace Brivizo.Tweening
             bool isFinished = sequenceIndex >= Tweens.Count;
             bool sequenceFinished = isFinished && repeats >= repeatCount && !loops;
 
-            if (isFinished && !sequenceFinished)
+            if (isFinished && !sequenceFinished && !restarting)
             {
                 // Looping sequences keep repeats at 0 and never finish; a finite one runs
                 // repeatCount + 1 times in all.
                 var newRepeats = loops ? 0 : (repeats + 1);
-                // Start resets repeats, so the computed count is written back after the restart.
+                // Start resets repeats, so the computed count is written back after the restart. A
+                // run that ends again at once restarts on the next tick, not inside this one.
+                restarting = true;
                 Start();
+                restarting = false;
                 repeats = newRepeats;
                 // True is returned even though Start re-added this sequence, so the manager drops
                 // the old list node and the new registration carries on.
@@ -162,8 +167,10 @@ namespace Brivizo.Tweening
             NextTween();
             (Manager ?? Tween.RealTime).Add(this);
             state = TweenState.Playing;
-            // An empty sequence finishes or repeats on this immediate tick.
-            Tick(TimeSpan.Zero);
+            // An empty sequence finishes or repeats on this immediate tick. A true result drops this
+            // registration, as the manager drops a tween whose tick returns true.
+            if (Tick(TimeSpan.Zero))
+                (Manager ?? Tween.RealTime).Remove(this);
             return this;
         }
 
