@@ -104,6 +104,9 @@ namespace Brivizo
 		public override void Reset ()
 		{
 			Dispose ();
+			// The next Tick starts the job again with a fresh enumerator.
+			process = null;
+			disposed = false;
 			done = false;
 		}
 

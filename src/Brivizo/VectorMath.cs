@@ -83,8 +83,10 @@ namespace Brivizo
                 angle = (float)Math.Acos(Vector3.Dot(up, vector));
             } else
             {
-                axis = Vector3.Cross(-up, vector);
-                angle = (float)Math.Acos(Vector3.Dot(-up, vector));
+                // A vector opposite to up has no cross product with it, so the half-turn is made
+                // about an axis perpendicular to up.
+                axis = Vector3.Cross(up, up.X != 0 || up.Z != 0 ? new Vector3(0, 1, 0) : new Vector3(1, 0, 0));
+                angle = (float)Math.PI;
             }
             // The cross product is sin(angle) long; the rotation needs a unit axis.
             var axisLength = Math.Sqrt(Vector3.Dot(axis, axis));

@@ -88,6 +88,13 @@ namespace Brivizo.Tests
             Assert.Equal(100, inflate.Value.Progress);
             Assert.Equal(2, finished);
             Assert.Equal(input.Data, inflate.Value.Result.Data);
+
+            // Reset mid-run starts the job again from the beginning.
+            var again = GZip.BeginInflate(deflate.Value.Result);
+            again.Tick();
+            again.Reset();
+            again.Run(null);
+            Assert.Equal(input.Data, again.Value.Result?.Data);
         }
 
         [Fact]

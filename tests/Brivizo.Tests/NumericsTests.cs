@@ -225,6 +225,8 @@ namespace Brivizo.Tests
             Near(new Vector3(0, 0, 1), Apply(new Vector3(0, 0, 1), m));
             var diagonal = new Vector3(Math.Sqrt(0.5), Math.Sqrt(0.5), 0);
             Near(diagonal, Apply(up, VectorMath.MatrixFromVector(diagonal, up)));
+            Near(-up, Apply(up, VectorMath.MatrixFromVector(-up, up)));
+            Near(-x, Apply(x, VectorMath.MatrixFromVector(-x, x)));
             var about = Matrix4.CreateFromAxisAngle(new Vector3(0, 0, 1), (float)(Math.PI / 2));
             Near(new Vector3(0, 1, 0), Apply(x, about));
             Assert.Equal(1.0, about.M44);
