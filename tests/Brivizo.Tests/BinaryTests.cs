@@ -193,7 +193,8 @@ namespace Brivizo.Tests
             Assert.Equal(new byte[] { 0x42, 0x43 }, ASCII.ToBinaryData("ABCD", 1, 2).Data);
             var raw = new BinaryData(new byte[] { 0x41, 0xC3, 0x42 });
             Assert.Equal("A?B", ASCII.FromBinaryData(raw));
-            Assert.Equal("AB\0", ASCII.FromBinaryData(raw, removeExtended: true));
+            Assert.Equal("AB", ASCII.FromBinaryData(raw, removeExtended: true));
+            Assert.Equal("A", ASCII.FromBinaryData(raw, 0, 2, true));
 
             Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", MD5.Hash(""));
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5.Hash("abc"));

@@ -41,6 +41,9 @@ namespace Brivizo.Tests
             Assert.False(r.Exec("12 ab 345").Success);
             Assert.Equal(0, r.LastIndex);
             Assert.Equal("12", r.Exec("12 ab 345").Value);
+            // A LastIndex past the end of a shorter input fails the search too.
+            Assert.False(r.Exec("1").Success);
+            Assert.Equal(0, r.LastIndex);
         }
 
         [Fact]

@@ -50,8 +50,8 @@ namespace Brivizo.Text
             }
 
             byte[] raw = ((IBinaryDataDotNet)data).Data;
-            // The array keeps its full length, so characters that are dropped or missing leave
-            // '\0' characters at the end of the string.
+            // Dropped characters shorten the string; characters missing from the data leave '\0'
+            // characters at its end.
             char[] ch = new char[length];
 
             for (int i = offset, j = 0; j < length && i < raw.Length; ++j, ++i)
@@ -63,8 +63,10 @@ namespace Brivizo.Text
                 }
                 else if (removeExtended)
                 {
-                    // Stepping j back lets the next byte fill this slot.
+                    // Stepping j back lets the next byte fill this slot; stepping length back keeps
+                    // the read inside the range and drops the slot from the string.
                     --j;
+                    --length;
                 }
                 else
                 {
@@ -72,7 +74,7 @@ namespace Brivizo.Text
                 }
             }
 
-            return new string(ch);
+            return new string(ch, 0, length);
         }
     }
 }

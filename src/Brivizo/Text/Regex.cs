@@ -57,10 +57,11 @@ namespace Brivizo.Text
 			System.Text.RegularExpressions.Match match;
 			if (global)
 			{
-				match = regex.Match(input, LastIndex);
+				match = LastIndex > input.Length ? System.Text.RegularExpressions.Match.Empty : regex.Match(input, LastIndex);
 				// The next Exec continues after this match. On failure .NET reports Index 0 and
-				// Length 0, so LastIndex goes back to 0, like RegExp. An empty match leaves
-				// LastIndex where it was, so repeated calls return the same match.
+				// Length 0, as does Match.Empty for a LastIndex past the end of input, so LastIndex
+				// goes back to 0, like RegExp. An empty match leaves LastIndex where it was, so
+				// repeated calls return the same match.
 				LastIndex = match.Index + match.Length;
 			}
 			else
