@@ -137,6 +137,9 @@ namespace Brivizo.Tests
             Assert.Equal("<b><i>X</i></b>Y",
                 Markup.ToHtml(Markup.Write(MarkupType.BoldItalic) + "X" + Markup.Write(MarkupType.BoldItalic | MarkupType.Reset) + "Y"));
             Assert.EndsWith("\\b a\\b0 \\i0 \\ul0 \\cf0 b}", Markup.ToRtf(Markup.Bold() + "a" + Markup.Reset + "b"));
+            var u = new Formatting(true);
+            u.SetParams(10, false, false, true, false, null);
+            Assert.EndsWith("\\ul \\fs20 \\cf0 a\\b0 \\i0 \\ul \\fs20 \\cf0 b}", Markup.ToRtf("a" + Markup.Reset + "b", u));
         }
 
         [Fact]
@@ -215,7 +218,7 @@ namespace Brivizo.Tests
             f.ApplyMarkup(Markup.Read(Markup.Reset));
             Assert.False(f.Italic || f.Underline);
 
-            // With formatting off only SetParams changes anything, and Clone shares the instance.
+            // With formatting off only SetParams changes anything, and Clone makes a copy.
             var off = new Formatting(false);
             off.SetParams(12, true, false, false, false, null);
             off.ApplyMarkup(Markup.Read(Markup.Italic()));
@@ -223,7 +226,7 @@ namespace Brivizo.Tests
             off.Reset();
             Assert.True(off.Bold && !off.Italic);
             Assert.Equal(12, off.Size);
-            Assert.Same(off, off.Clone());
+            Assert.NotSame(off, off.Clone());
         }
 
         [Fact]

@@ -100,9 +100,8 @@ namespace Brivizo.Gui
 
         public Formatting Clone()
         {
-            // A non-formatting instance never changes, so it is shared rather than copied.
-            if (!AllowFormatting) return this;
-            var f = new Formatting(true);
+            // A non-formatting copy ignores the setters below; SetParams alone gives it the same values.
+            var f = new Formatting(AllowFormatting);
             f.SetParams(BaseSize, BaseBold, BaseItalic, BaseUnderline, BaseKerning, BaseColor);
             f.Size = Size;
             f.Bold = Bold;

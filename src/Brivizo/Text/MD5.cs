@@ -14,7 +14,7 @@ namespace Brivizo.Text
 		/// <param name="str"></param>
 		/// <returns></returns>
 		public static string Hash(string str)
-		{ return BytesToHex(System.Security.Cryptography.MD5.Create().ComputeHash(UTF8.ToBinaryData(str).Data)); }
+		{ return BytesToHex(System.Security.Cryptography.MD5.HashData(UTF8.ToBinaryData(str).Data)); }
 
 		/// <summary>
 		/// Calculate the MD5 of the <see cref="BinaryData" />.
@@ -22,7 +22,7 @@ namespace Brivizo.Text
 		/// <param name="data"></param>
 		/// <returns></returns>
 		public static string Hash(BinaryData data)
-		{ return BytesToHex(System.Security.Cryptography.MD5.Create().ComputeHash(((IBinaryDataDotNet)data).Data)); }
+		{ return BytesToHex(System.Security.Cryptography.MD5.HashData(((IBinaryDataDotNet)data).Data)); }
 
 		/// <summary>
 		/// Returns the MD5 value of the UTF-8 encoded <see cref="string" />.
@@ -30,7 +30,7 @@ namespace Brivizo.Text
 		/// <param name="str"></param>
 		/// <returns></returns>
 		public static BinaryData GetBinary(string str)
-		{ return new BinaryData(System.Security.Cryptography.MD5.Create().ComputeHash(UTF8.ToBinaryData(str).Data)); }
+		{ return new BinaryData(System.Security.Cryptography.MD5.HashData(UTF8.ToBinaryData(str).Data)); }
 
 		/// <summary>
 		/// Calculate the MD5 of the <see cref="BinaryData" />.
@@ -38,7 +38,7 @@ namespace Brivizo.Text
 		/// <param name="data"></param>
 		/// <returns></returns>
 		public static BinaryData GetBinary(BinaryData data)
-		{ return new BinaryData(System.Security.Cryptography.MD5.Create().ComputeHash(((IBinaryDataDotNet)data).Data)); }
+		{ return new BinaryData(System.Security.Cryptography.MD5.HashData(((IBinaryDataDotNet)data).Data)); }
 
 		/// <summary>
 		/// Each thread has its own builder, so concurrent hashing doesn't share one buffer; the

@@ -1465,12 +1465,11 @@ namespace Brivizo.Text
 				}
 
 				/// <summary>
-				/// A single static tag is reused and changed on each call, so FormatSize must not
-				/// run on two threads at once.
+				/// Each call builds its own tag, so FormatSize can run on several threads at once.
 				/// </summary>
-				private static MarkupTag sizeTag = new MarkupTag(MarkupType.Size, index: -1);
 				public static string FormatSize(double size)
 				{
+					MarkupTag sizeTag = new MarkupTag(MarkupType.Size, index: -1);
 					sizeTag.Size = size;
 					// Drops the first 3 chars of the tag's ToText form and keeps the rest as the
 					// size payload appended after "^ms".
