@@ -159,9 +159,9 @@ namespace Brivizo
 
 		public int Add (object value)
 		{
-			// A value that is not a T is not added, and -1 is returned. Any exception thrown by
-			// the cast or the add also yields -1.
-			if (value is T || typeof(T).IsAssignableFrom (value.GetType ())) {
+			// A value that is not a T is not added, and -1 is returned; null is a T when T takes
+			// null. Any exception thrown by the cast or the add also yields -1.
+			if (value is T || (value == null && default(T) == null) || typeof(T).IsAssignableFrom (value?.GetType ())) {
 				try {
 					// The index is read before Add because Add appends at the old Count. For
 					// example, with 3 items the new item lands at index 2.
@@ -177,7 +177,7 @@ namespace Brivizo
 
 		public bool Contains (object value)
 		{
-			if (value is T || typeof(T).IsAssignableFrom (value.GetType ())) {
+			if (value is T || (value == null && default(T) == null) || typeof(T).IsAssignableFrom (value?.GetType ())) {
 				try {
 					return list.Contains ((T)value);
 				}
@@ -189,7 +189,7 @@ namespace Brivizo
 
 		public int IndexOf (object value)
 		{
-			if (value is T || typeof(T).IsAssignableFrom (value.GetType ())) {
+			if (value is T || (value == null && default(T) == null) || typeof(T).IsAssignableFrom (value?.GetType ())) {
 				try {
 					return list.IndexOf ((T)value);
 				}
@@ -205,7 +205,7 @@ namespace Brivizo
 		/// </summary>
 		public void Insert (int index, object value)
 		{
-			if (value is T || typeof(T).IsAssignableFrom (value.GetType ())) {
+			if (value is T || (value == null && default(T) == null) || typeof(T).IsAssignableFrom (value?.GetType ())) {
 				try {
 					list.Insert (index, (T)value);
 				}
@@ -228,7 +228,7 @@ namespace Brivizo
 
 		public void Remove (object value)
 		{
-			if (value is T || typeof(T).IsAssignableFrom (value.GetType ())) {
+			if (value is T || (value == null && default(T) == null) || typeof(T).IsAssignableFrom (value?.GetType ())) {
 				try {
 					list.Remove ((T)value);
 				}
@@ -243,7 +243,7 @@ namespace Brivizo
 			}
 			set {
 				// A value that is not a T leaves the element at that index unchanged.
-				if (value is T || typeof(T).IsAssignableFrom (value.GetType ())) {
+				if (value is T || (value == null && default(T) == null) || typeof(T).IsAssignableFrom (value?.GetType ())) {
 					try {
 						list [index] = (T)value;
 					}

@@ -51,6 +51,14 @@ namespace Brivizo.Tests
             Assert.True(l.Contains(4) && l.IndexOf(3) == 2);
             var fl = (FlexibleList<int>)l;
             Assert.Equal(new[] { 9, 7, 3, 4 }, fl.ToArray());
+            Assert.Equal(-1, l.Add((object)null));
+            IList s = new ReflectableList<string> { "a", "b" };  // null through the non-generic interface
+            Assert.Equal(2, s.Add(null));
+            s.Insert(0, null);
+            s[1] = null;
+            s.Remove(null);
+            Assert.True(s.Contains(null) && s.IndexOf(null) == 0);
+            Assert.Equal(new[] { null, "b", null }, s.Cast<string>());
 
             var d = new ReflectableDict<string, int> { { "a", 1 } };
             d["b"] = 2;

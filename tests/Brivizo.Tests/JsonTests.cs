@@ -133,6 +133,16 @@ namespace Brivizo.Tests
             public List<int> Items { get; set; }
             public Dictionary<string, double> Prices { get; set; }
             public Order Child { get; set; }
+            public int? Size { get; set; }
+            public Endian End { get; set; }
+            public List<object> Any { get; set; }
+            public Dictionary<string, object> Meta { get; set; }
+        }
+
+        class Trickle : MemoryStream // hands out one byte per read
+        {
+            public Trickle(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
         }
 
         [Fact]
@@ -147,6 +157,12 @@ namespace Brivizo.Tests
             Assert.Equal(2, o.Prices["b"]);
             Assert.Equal("lid", o.Child.Name);
             Assert.Null(Json.Convert<Order>(Json.Parse("[1]")));
+            // nullable and enum properties; nested objects onto object-typed targets keep their content
+            o = Json.Convert<Order>(Json.Parse("{\"size\":5,\"end\":1,\"any\":[{\"k\":1}],\"meta\":{\"m\":{\"k\":2}}}"));
+            Assert.True(o.Size == 5 && o.End == Endian.Big);
+            Assert.Equal(1.0, ((Dictionary<string, object>)o.Any[0])["k"]);
+            Assert.Equal(2.0, ((Dictionary<string, object>)o.Meta["m"])["k"]);
+            Assert.Null(Json.Convert<Order>(Json.Parse("{\"size\":null}")).Size);
         }
 
         static JsonValue TypedDoc()
@@ -188,6 +204,8 @@ namespace Brivizo.Tests
             // Int64 and the other markers the writer never picks
             var int64 = new BinaryData(new byte[] { (byte)'[', (byte)'L', 0, 0, 0, 1, 0, 0, 0, 0, (byte)'C', (byte)'x', (byte)'N', (byte)'H', (byte)'U', 3, (byte)'2', (byte)'.', (byte)'5', (byte)']' });
             Assert.Equal("[4294967296,\"x\",2.5]", UBJson.Parse(int64, null).ToString(true));
+            using (var r = new BinDataStreamReader(new Trickle(int64.Data), Endian.Big))
+                Assert.Equal("[4294967296,\"x\",2.5]", UBJson.Parse(r, null).ToString(true));
             Assert.Throws<InvalidJsonException>(() => UBJson.Parse(new BinaryData(new byte[] { (byte)'X' }), null));
 
             // a Stream with no settings takes the defaults, as every other overload does

@@ -81,7 +81,7 @@ namespace Brivizo.Serialization
                 char c = ParseNextToken(json, ref pos, false);
                 if (c != TokenString) // ... but then we need to find the next string key
                 {
-                    if (c != TokenObjectClose) // ... or the termination token
+                    if (c != TokenObjectClose || obj.Count > 0) // ... or the termination token of an empty object
                     throw new InvalidJsonException(pos, "Unexpected token " + c + " in ParseObject, expected \"");
                     return obj;
                 }
@@ -303,10 +303,8 @@ namespace Brivizo.Serialization
             {
                 // Validate the escaped ASCII hex value by scanning up to the next 4 position increments
                 char c = json[pos++];
-                // Accepts any ASCII letter, so letters beyond F pass this check and fail later in
-                // int.Parse with a FormatException rather than an InvalidJsonException.
-                if (!(c.IsDigit() || c.IsAsciiLetter())) // Valid hex chars are 0-9, A-Z, a-z
-                    throw new InvalidJsonException(pos, "Character " + c + " in hex was not a digit or letter in ValidateHex");
+                if (!char.IsAsciiHexDigit(c)) // Valid hex chars are 0-9, A-F, a-f
+                    throw new InvalidJsonException(pos, "Character " + c + " in hex was not a hex digit in ValidateHex");
                 if (pos >= hexEnd)
                     return;
             }
@@ -487,6 +485,8 @@ namespace Brivizo.Serialization
         /// </summary>
         public static object ConvertObject(Dictionary<string, object> jsNode, Type type)
         {
+            // An object-typed target keeps the raw dictionary, as ConvertDictionary keeps a raw list.
+            if (type == typeof(object)) return jsNode;
             // Use reflection to create an instance of type <T> (or sType)
             var obj = Activator.CreateInstance(type);
             foreach (var kp in jsNode)
@@ -609,10 +609,14 @@ namespace Brivizo.Serialization
 
         /// <summary>
         /// Uses System.Convert with the invariant culture. A JSON null becomes null for reference
-        /// types, and the call throws for non-nullable value types.
+        /// and nullable types, and the call throws for non-nullable value types. A nullable type
+        /// takes its underlying type, and an enum takes its number.
         /// </summary>
         public static object ChangeType(object o, Type t)
         {
+            if (o == null && Nullable.GetUnderlyingType(t) != null) return null;
+            t = Nullable.GetUnderlyingType(t) ?? t;
+            if (t.IsEnum) return Enum.ToObject(t, ChangeType(o, Enum.GetUnderlyingType(t)));
             return System.Convert.ChangeType(o, t, CultureInfo.InvariantCulture);
         }
 

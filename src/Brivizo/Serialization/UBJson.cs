@@ -180,9 +180,13 @@ namespace Brivizo.Serialization
                     // Int64 is read into a byte array and converted to double, so values above
                     // 2^53 lose precision; 9007199254740993 comes back as 9007199254740992.
                     byte[] data = new byte[8];
-                    int total = reader.Read(data, 0, data.Length);
-                    // A single Read call may return fewer than 8 bytes, and a short read is
-                    // treated as the end of the stream.
+                    int total = 0;
+                    // A single Read call may return fewer than 8 bytes, so reads repeat until all
+                    // 8 arrive; a read of zero bytes before that is the end of the stream.
+                    for (int amt = 1; total < 8 && amt > 0; total += amt)
+                    {
+                        amt = reader.Read(data, total, data.Length - total);
+                    }
                     if (total < 8)
                     {
                         throw new System.IO.EndOfStreamException();
