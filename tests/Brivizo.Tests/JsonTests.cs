@@ -158,9 +158,10 @@ namespace Brivizo.Tests
             Assert.Equal("lid", o.Child.Name);
             Assert.Null(Json.Convert<Order>(Json.Parse("[1]")));
             // nullable and enum properties; nested objects onto object-typed targets keep their content
-            o = Json.Convert<Order>(Json.Parse("{\"size\":5,\"end\":1,\"any\":[{\"k\":1}],\"meta\":{\"m\":{\"k\":2}}}"));
+            o = Json.Convert<Order>(Json.Parse("{\"size\":5,\"end\":1,\"any\":[{\"k\":1},[2]],\"meta\":{\"m\":{\"k\":2}}}"));
             Assert.True(o.Size == 5 && o.End == Endian.Big);
             Assert.Equal(1.0, ((Dictionary<string, object>)o.Any[0])["k"]);
+            Assert.Equal(2.0, ((List<object>)o.Any[1])[0]);
             Assert.Equal(2.0, ((Dictionary<string, object>)o.Meta["m"])["k"]);
             Assert.Null(Json.Convert<Order>(Json.Parse("{\"size\":null}")).Size);
         }

@@ -451,10 +451,10 @@ namespace Brivizo.Serialization
                     if (l != null) // Array
                     {
                         var newType = itemType; // Item type is an array instance?
-                        // Assumes a nested list item type is generic, such as List<int>; a
-                        // non-generic item type has no arguments and indexing them fails.
-                        var newItemType = itemType.GetGenericArguments()[0]; // Get internal item type
-                        addMethod.Invoke(list, new[] {ConvertArray(item as List<object>, newType, newItemType)});
+                        // An object item type keeps the raw list, as ConvertDictionary does; any
+                        // other nested list item type is assumed generic, such as List<int>.
+                        var newItemType = itemType == typeof (object) ? null : itemType.GetGenericArguments()[0]; // Get internal item type
+                        addMethod.Invoke(list, new[] {newItemType == null ? item : ConvertArray(item as List<object>, newType, newItemType)});
                     }
                     else // Object
                     {
