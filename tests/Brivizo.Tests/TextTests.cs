@@ -153,6 +153,7 @@ namespace Brivizo.Tests
                 + "<span style=\"color: #FF0000; font-size: 12pt\">r</span>");
             Assert.Equal("^mbab^mB <1&2 ^^ ^mii^mI^ms0012^mcFF0000FFr^mS^mC", fromHtml);
             Assert.Equal("ab <1&2 ^ ir", Markup.Remove(Markup.ToCode(fromHtml)));
+            Assert.Equal("x", Markup.FromLocalizableHtml("<span style=\"font-size: 0pt\">x</span>"));
         }
 
         [Fact]

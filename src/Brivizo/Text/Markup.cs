@@ -1043,15 +1043,16 @@ namespace Brivizo.Text
 											string unit = v.Substring(0, unitIndex).Trim();
 											string unitType = v.Substring(unitIndex).Trim().ToLowerInvariant();
 											// A value with no unit, or with "pt", is accepted.
-											// Values in em, px or % are ignored.
-											if (Calc.TryParseNumber(unit, out size) && (unitType == "pt" || (unitType != "em" && unitType != "px" && unitType != "%")))
+											// Values in em, px or %, and sizes of zero or less,
+											// which a size tag cannot hold, are ignored.
+											if (Calc.TryParseNumber(unit, out size) && size > 0 && (unitType == "pt" || (unitType != "em" && unitType != "px" && unitType != "%")))
 											{
 												sizeString = Tag.FormatSize(size);
 											}
 										}
 										else
 										{
-											if (Calc.TryParseNumber(v.Trim(), out size))
+											if (Calc.TryParseNumber(v.Trim(), out size) && size > 0)
 											{
 												sizeString = Tag.FormatSize(size);
 											}
