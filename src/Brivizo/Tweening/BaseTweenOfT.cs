@@ -31,7 +31,7 @@ namespace Brivizo.Tweening
 		public bool Tick(double elapsedSeconds)
 		{
 			// 10,000,000 TimeSpan ticks make one second.
-			return Tick(TimeSpan.FromTicks((long)(10000000L * elapsedSeconds)));
+			return Tick(TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * elapsedSeconds)));
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Brivizo.Tweening
 
 		public BaseTween<T> Duration(double seconds)
 		{
-			duration = TimeSpan.FromTicks((long)(10000000L * seconds));
+			duration = TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * seconds));
 			return this;
 		}
 
@@ -129,7 +129,7 @@ namespace Brivizo.Tweening
 
 		public BaseTween<T> Delay(double seconds)
 		{
-			delay = TimeSpan.FromTicks((long)(10000000L * seconds));
+			delay = TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * seconds));
 			return this;
 		}
 

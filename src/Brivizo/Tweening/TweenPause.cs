@@ -19,7 +19,7 @@ public class TweenPause : ITween
     /// wait and, optionally, the <c>manager</c> of the tween.
     /// </summary>
     public TweenPause(double duration, ITweenManager manager = null)
-        : this(TimeSpan.FromTicks((long)(10000000 * (duration))), manager)
+        : this(TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * (duration))), manager)
     {
     }
 
@@ -43,7 +43,7 @@ public class TweenPause : ITween
     {
         // Converts seconds to ticks at 10,000,000 ticks per second, so 1.5 gives 15,000,000 ticks.
         // The cast drops any fraction of a tick.
-        return Duration(TimeSpan.FromTicks((long)(10000000 * (seconds))));
+        return Duration(TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * (seconds))));
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ public class TweenPause : ITween
     [Obsolete("Use Tick(TimeSpan)")]
     public bool Tick(double elapsedSeconds)
     {
-        return Tick(TimeSpan.FromTicks((long)(10000000 * (elapsedSeconds))));
+        return Tick(TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * (elapsedSeconds))));
     }
 
     /// <summary>
@@ -221,7 +221,7 @@ public class TweenPause : ITween
     {
         // Goes through the TimeSpan overload so that both overloads set the duration in the same
         // way.
-        return ((ITween)this).Duration(TimeSpan.FromTicks((long)(10000000 * (seconds))));
+        return ((ITween)this).Duration(TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * (seconds))));
     }
 
     ITween ITween.Duration(TimeSpan time)
@@ -239,7 +239,7 @@ public class TweenPause : ITween
 
     ITween ITween.Delay(double seconds)
     {
-        return ((ITween)this).Delay(TimeSpan.FromTicks((long)(10000000 * (seconds))));
+        return ((ITween)this).Delay(TimeSpan.FromTicks((long)(TimeSpan.TicksPerSecond * (seconds))));
     }
 
     ITween ITween.Delay(TimeSpan time)
