@@ -54,10 +54,10 @@ namespace Brivizo
 		{
 			paused = false;
 
-			Stopwatch m = null;
+			Stopwatch stopwatch = null;
 			if (timeLimit > TimeSpan.Zero) {
-				m = new Stopwatch ();
-				m.Start ();
+				stopwatch = new Stopwatch ();
+				stopwatch.Start ();
 			}
 
 			while (!paused) {
@@ -66,7 +66,7 @@ namespace Brivizo
 
 				// The time is checked only after a step completes, so at least one step always
 				// runs. The limit can be exceeded by the length of one step.
-				if (m != null && m.Elapsed.Ticks >= timeLimit.Ticks)
+				if (stopwatch != null && stopwatch.Elapsed.Ticks >= timeLimit.Ticks)
 					break;
 
 				// The callback runs after each step that did not end the job or reach the limit.

@@ -55,14 +55,14 @@ namespace Brivizo.Tweening
 				from = Value;
 			}
 			// A zero or negative duration jumps straight to the end instead of dividing by zero.
-			double d = duration <= TimeSpan.Zero ? 1d : Calc.Clamp((elapsedTime - delay).Divide(duration), 0, 1d);
-			T val = Lerp(from, to, (easing == null) ? d : easing.Ease(d));
+			double linearProgress = duration <= TimeSpan.Zero ? 1d : Calc.Clamp((elapsedTime - delay).Divide(duration), 0, 1d);
+			T val = Lerp(from, to, (easing == null) ? linearProgress : easing.Ease(linearProgress));
 			Value = val;
-			progress = d;
+			progress = linearProgress;
 			if (tick != null) tick(val);
 			// Callbacks run after Value is written, so they see the new value. finish runs only on
 			// the first tick that reaches 1.
-			bool complete = d >= 1, first = complete && state != TweenState.Stopped;
+			bool complete = linearProgress >= 1, first = complete && state != TweenState.Stopped;
 			if (complete) state = TweenState.Stopped;
 			if (first && finish != null) finish();
 			return complete;

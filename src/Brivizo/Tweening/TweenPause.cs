@@ -84,11 +84,11 @@ public class TweenPause : ITween
         }
 
         // Time past the delay; it stays zero or negative while the delay has not yet run out.
-        var cur = elapsedTime - delay;
+        var afterDelay = elapsedTime - delay;
 
         // Progress is the time past the delay over the duration, clamped to 0..1 (a zero
         // duration gives 1), as BaseTween computes it.
-        progress = duration <= TimeSpan.Zero ? 1 : Calc.Clamp(cur.Divide(duration), 0, 1d);
+        progress = duration <= TimeSpan.Zero ? 1 : Calc.Clamp(afterDelay.Divide(duration), 0, 1d);
 
         // The pause ends once the elapsed time reaches the delay plus the duration. With a 1 s
         // delay and a 2 s duration, a tick at 3 s or later ends it.
