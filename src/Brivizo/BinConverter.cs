@@ -126,12 +126,12 @@ namespace Brivizo
                     {
                         // The bytes are copied reversed into the per-thread scratch array, so the
                         // source array is never modified.
-                        byte[] a = tempBuffer;
+                        byte[] buffer = tempBuffer;
                         // Only scratch slots 0 and 1 are written. BitConverter reads just those
                         // two for an Int16.
-                        a[0] = data[startIndex + 1];
-                        a[1] = data[startIndex + 0];
-                        return BitConverter.ToInt16(a, 0);
+                        buffer[0] = data[startIndex + 1];
+                        buffer[1] = data[startIndex + 0];
+                        return BitConverter.ToInt16(buffer, 0);
                     }
                 case Endian.System:
                 default:
@@ -211,12 +211,12 @@ namespace Brivizo
                     {
                         // The four source bytes are copied in reverse into scratch, so data itself
                         // stays untouched.
-                        byte[] a = tempBuffer;
-                        a[0] = data[startIndex + 3];
-                        a[1] = data[startIndex + 2];
-                        a[2] = data[startIndex + 1];
-                        a[3] = data[startIndex + 0];
-                        return BitConverter.ToInt32(a, 0);
+                        byte[] buffer = tempBuffer;
+                        buffer[0] = data[startIndex + 3];
+                        buffer[1] = data[startIndex + 2];
+                        buffer[2] = data[startIndex + 1];
+                        buffer[3] = data[startIndex + 0];
+                        return BitConverter.ToInt32(buffer, 0);
                     }
                 case Endian.System:
                 default:
@@ -259,12 +259,12 @@ namespace Brivizo
                     {
                         // Reversed copy: source byte 3 goes to slot 0, and so on, so BitConverter
                         // sees host order.
-                        byte[] a = tempBuffer;
-                        a[0] = data[startIndex + 3];
-                        a[1] = data[startIndex + 2];
-                        a[2] = data[startIndex + 1];
-                        a[3] = data[startIndex + 0];
-                        return BitConverter.ToSingle(a, 0);
+                        byte[] buffer = tempBuffer;
+                        buffer[0] = data[startIndex + 3];
+                        buffer[1] = data[startIndex + 2];
+                        buffer[2] = data[startIndex + 1];
+                        buffer[3] = data[startIndex + 0];
+                        return BitConverter.ToSingle(buffer, 0);
                     }
                     else
                     {
@@ -280,12 +280,12 @@ namespace Brivizo
                     else
                     {
                         // The four bytes are reversed into scratch before BitConverter reads them.
-                        byte[] a = tempBuffer;
-                        a[0] = data[startIndex + 3];
-                        a[1] = data[startIndex + 2];
-                        a[2] = data[startIndex + 1];
-                        a[3] = data[startIndex + 0];
-                        return BitConverter.ToSingle(a, 0);
+                        byte[] buffer = tempBuffer;
+                        buffer[0] = data[startIndex + 3];
+                        buffer[1] = data[startIndex + 2];
+                        buffer[2] = data[startIndex + 1];
+                        buffer[3] = data[startIndex + 0];
+                        return BitConverter.ToSingle(buffer, 0);
                     }
                 case Endian.System:
                 default:
@@ -327,16 +327,16 @@ namespace Brivizo
                     if (isLittleEndian)
                     {
                         // Reversed eight-byte copy into scratch: source offset 7 goes to slot 0.
-                        byte[] a = tempBuffer;
-                        a[0] = data[startIndex + 7];
-                        a[1] = data[startIndex + 6];
-                        a[2] = data[startIndex + 5];
-                        a[3] = data[startIndex + 4];
-                        a[4] = data[startIndex + 3];
-                        a[5] = data[startIndex + 2];
-                        a[6] = data[startIndex + 1];
-                        a[7] = data[startIndex + 0];
-                        return BitConverter.ToDouble(a, 0);
+                        byte[] buffer = tempBuffer;
+                        buffer[0] = data[startIndex + 7];
+                        buffer[1] = data[startIndex + 6];
+                        buffer[2] = data[startIndex + 5];
+                        buffer[3] = data[startIndex + 4];
+                        buffer[4] = data[startIndex + 3];
+                        buffer[5] = data[startIndex + 2];
+                        buffer[6] = data[startIndex + 1];
+                        buffer[7] = data[startIndex + 0];
+                        return BitConverter.ToDouble(buffer, 0);
                     }
                     else
                     {
@@ -353,16 +353,16 @@ namespace Brivizo
                     {
                         // Eight reversed bytes go into scratch, so the source array stays
                         // untouched.
-                        byte[] a = tempBuffer;
-                        a[0] = data[startIndex + 7];
-                        a[1] = data[startIndex + 6];
-                        a[2] = data[startIndex + 5];
-                        a[3] = data[startIndex + 4];
-                        a[4] = data[startIndex + 3];
-                        a[5] = data[startIndex + 2];
-                        a[6] = data[startIndex + 1];
-                        a[7] = data[startIndex + 0];
-                        return BitConverter.ToDouble(a, 0);
+                        byte[] buffer = tempBuffer;
+                        buffer[0] = data[startIndex + 7];
+                        buffer[1] = data[startIndex + 6];
+                        buffer[2] = data[startIndex + 5];
+                        buffer[3] = data[startIndex + 4];
+                        buffer[4] = data[startIndex + 3];
+                        buffer[5] = data[startIndex + 2];
+                        buffer[6] = data[startIndex + 1];
+                        buffer[7] = data[startIndex + 0];
+                        return BitConverter.ToDouble(buffer, 0);
                     }
                 case Endian.System:
                 default:
@@ -467,16 +467,16 @@ namespace Brivizo
                     else
 	                {
                         // Reversed copy into scratch. All eight slots are written before the read.
-                        byte[] a = tempBuffer;
-                        a[0] = data[startIndex + 7];
-                        a[1] = data[startIndex + 6];
-                        a[2] = data[startIndex + 5];
-                        a[3] = data[startIndex + 4];
-                        a[4] = data[startIndex + 3];
-                        a[5] = data[startIndex + 2];
-                        a[6] = data[startIndex + 1];
-                        a[7] = data[startIndex + 0];
-                        return BitConverter.ToInt64(a, 0);
+                        byte[] buffer = tempBuffer;
+                        buffer[0] = data[startIndex + 7];
+                        buffer[1] = data[startIndex + 6];
+                        buffer[2] = data[startIndex + 5];
+                        buffer[3] = data[startIndex + 4];
+                        buffer[4] = data[startIndex + 3];
+                        buffer[5] = data[startIndex + 2];
+                        buffer[6] = data[startIndex + 1];
+                        buffer[7] = data[startIndex + 0];
+                        return BitConverter.ToInt64(buffer, 0);
                     }
                 case Endian.System:
                 default:

@@ -37,8 +37,8 @@ namespace Brivizo.Compression
 			int x = 1;
 			int y = 1;
 			double sum = 0d;
-			foreach(var i in items)
-				sum += i.Width * i.Height;
+			foreach(var item in items)
+				sum += item.Width * item.Height;
 
 			bool expandX = xFirst;
 			// Starts at 2x2 and alternately doubles each side until the area reaches the sum of
@@ -214,16 +214,16 @@ namespace Brivizo.Compression
 		/// <summary>
 		/// Determines whether the specified Rectangle is fits into the appropriate row.
 		/// </summary>
-		/// <param name="a">The item.</param>
-		/// <param name="b">The row's source rectangle.</param>
-		/// <param name="c">The placed item.</param>
+		/// <param name="item">The item.</param>
+		/// <param name="row">The row's source rectangle.</param>
+		/// <param name="placed">The placed item.</param>
 		/// <returns><see langword="true"/> if the item fits into the row, otherwise <see langword="false"/></returns>
-		private static bool TryFit(Rectangle a, Rectangle b, out Rectangle c)
+		private static bool TryFit(Rectangle item, Rectangle row, out Rectangle placed)
 		{
 			// Place the item at the row's top left corner and check that the row contains it.
-			Rectangle rect = new Rectangle(b.Left, b.Top, a.Width, a.Height);
-			c = rect;
-			return b.Contains(rect);
+			Rectangle rect = new Rectangle(row.Left, row.Top, item.Width, item.Height);
+			placed = rect;
+			return row.Contains(rect);
 		}
 	}
 }
