@@ -100,10 +100,9 @@ namespace Brivizo
                 }
             }
 
-            BinaryData string_data = ReadData(length);
             // The bytes are decoded as UTF-8. The result may be shorter than the declared length
             // when data ran out.
-            return UTF8.FromBinaryData(string_data, false);
+            return UTF8.FromBinaryData(ReadData(length), false);
         }
 
         /// <summary>

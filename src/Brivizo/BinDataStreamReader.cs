@@ -147,8 +147,7 @@ public class BinDataStreamReader : IBinaryReader, IDisposable
         if (binStream != null)
             return binStream.ReadBinary(buffer, offset, count);
         // Plain streams are read straight into the BinaryData's Data array.
-        var data = buffer.Data;
-        return stream.Read(data, offset, count);
+        return stream.Read(buffer.Data, offset, count);
     }
 
     public int Read(byte[] buffer, int offset, int count)

@@ -128,8 +128,7 @@ namespace Brivizo
                 return;
             }
 
-            var data = buffer.Data;
-            stream.Write(data, offset, count);
+            stream.Write(buffer.Data, offset, count);
         }
 
         public void Write(byte[] data, int offset, int count)

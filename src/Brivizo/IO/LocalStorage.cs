@@ -375,7 +375,6 @@ namespace Brivizo.IO
             StorageType st;
             StorageEncoding se;
             string incoming;
-            JsonValue jv;
             try
             {
                 incoming = storage[path];
@@ -387,10 +386,9 @@ namespace Brivizo.IO
             ReadHeader(ref incoming, out st, out se);
             if (st != StorageType.Object)
                 throw new StorageException($"Exception while trying to read object value '{path}': type was incorrect ({st.GetName<StorageType>()})");
-            jv = Json.Parse(DecodeText(incoming, se));
             // Deserialises through the existing dest instance, so dest must be non-null before the
             // call.
-            dest = (T)((IMappable)dest).ObjectFromJson(jv);
+            dest = (T)((IMappable)dest).ObjectFromJson(Json.Parse(DecodeText(incoming, se)));
         }
 
         private static string CreateHeader(StorageType type, StorageEncoding encoding)
