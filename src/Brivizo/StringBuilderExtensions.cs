@@ -201,8 +201,8 @@ namespace Brivizo {
                 throw new ArgumentOutOfRangeException("count");
             }
             // Each byte produces two characters, so the scratch buffer needs twice count.
-            var cnt2 = count * 2;
-            var chars = GetChars(cnt2);
+            var charCount = count * 2;
+            var chars = GetChars(charCount);
             // i walks the source bytes while j walks the output pairs, advancing by two per byte.
             for(int i = offset, j = 0; i < end; ++i, j += 2) {
                 var value = bin[i];
@@ -244,9 +244,9 @@ namespace Brivizo {
                 }
 
             }
-            // Only the first cnt2 chars are appended because the shared buffer may be longer and
-            // hold leftovers from earlier calls.
-            str.Append(chars, 0, cnt2);
+            // Only the first charCount chars are appended because the shared buffer may be longer
+            // and hold leftovers from earlier calls.
+            str.Append(chars, 0, charCount);
         }
 
         /// <summary>
@@ -263,10 +263,10 @@ namespace Brivizo {
             if(end > bin.Length) {
                 throw new ArgumentOutOfRangeException("count");
             }
-            var cnt2 = count * 2;
+            var charCount = count * 2;
             // Filling the reused buffer and appending once avoids a per-byte Append call and any
             // temporary string.
-            var chars = GetChars(cnt2);
+            var chars = GetChars(charCount);
             for(int i = offset, j = 0; i < end; ++i, j += 2) {
                 var value = bin[i];
                 switch(value & 0xF0) {
@@ -307,7 +307,7 @@ namespace Brivizo {
                 }
 
             }
-            str.Append(chars, 0, cnt2);
+            str.Append(chars, 0, charCount);
         }
         /// <summary>
         /// Same layout and checks as the other AppendHex overloads, reading from a ByteArray.
@@ -323,10 +323,10 @@ namespace Brivizo {
             if(end > bin.Length) {
                 throw new ArgumentOutOfRangeException("count");
             }
-            var cnt2 = count * 2;
+            var charCount = count * 2;
             // The buffer is filled completely before the single Append below, so this call must
             // finish before another call on the same thread reuses it.
-            var chars = GetChars(cnt2);
+            var chars = GetChars(charCount);
             for(int i = offset, j = 0; i < end; ++i, j += 2) {
                 var value = bin[i];
                 switch(value & 0xF0) {
@@ -367,7 +367,7 @@ namespace Brivizo {
                 }
 
             }
-            str.Append(chars, 0, cnt2);
+            str.Append(chars, 0, charCount);
         }
 
 

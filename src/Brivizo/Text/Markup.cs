@@ -294,12 +294,12 @@ namespace Brivizo.Text
 							// the second char is clear, the value is a whole number rebuilt as (m
 							// << 7) | b. When it is set, it is whole part b plus m/64.
 							int b = (byte)(str[index + 2] & 0x7F), m = (byte)(str[index + 3] & 0x7F);
-							// The name is inverted: this flag is true for the whole-number (128 or
-							// more) form and false for the fractional form.
-							bool hasFraction = (m & 0x40) == 0;
+							// This flag is true for the whole-number (128 or more) form and false
+							// for the fractional form.
+							bool isWholeNumber = (m & 0x40) == 0;
 
 							m = (byte)(m & ~0x40);
-							if (hasFraction)
+							if (isWholeNumber)
 							{
 								int i = (m << 7) | b;
 								return new MarkupTag(MarkupType.Size, size: i, index: index);
@@ -537,19 +537,19 @@ namespace Brivizo.Text
 			char p = str[index];
 			char q = str[index + 1];
 
-			int hexValue;
-			if (p >= '0' && p < ':') hexValue = p - '0';
-			else if (p >= 'A' && p < 'G') hexValue = p - 'A' + 10;
-			else if (p >= 'a' && p < 'g') hexValue = p - 'a' + 10;
+			int highNibble;
+			if (p >= '0' && p < ':') highNibble = p - '0';
+			else if (p >= 'A' && p < 'G') highNibble = p - 'A' + 10;
+			else if (p >= 'a' && p < 'g') highNibble = p - 'a' + 10;
 			else return null;
 
-			int hexValue2;
-			if (q >= '0' && q < ':') hexValue2 = q - '0';
-			else if (q >= 'A' && q < 'G') hexValue2 = q - 'A' + 10;
-			else if (q >= 'a' && q < 'g') hexValue2 = q - 'a' + 10;
+			int lowNibble;
+			if (q >= '0' && q < ':') lowNibble = q - '0';
+			else if (q >= 'A' && q < 'G') lowNibble = q - 'A' + 10;
+			else if (q >= 'a' && q < 'g') lowNibble = q - 'a' + 10;
 			else return null;
 
-			return (byte)((hexValue << 4) | hexValue2);
+			return (byte)((highNibble << 4) | lowNibble);
 		}
 
 		/// <summary>
@@ -1019,15 +1019,15 @@ namespace Brivizo.Text
 						if (match != null && match.Success)
 						{
 							bool isClosing = match.Groups[1] == "/";
-							string str1 = match.Groups[2];
-							string str2 = match.Groups.Length > 2 ? match.Groups[3] : null;
+							string tagName = match.Groups[2];
+							string style = match.Groups.Length > 2 ? match.Groups[3] : null;
 
 							Tag tag = null;
 							string sizeString = null, colorHex = null;
 
-							if (!isClosing && !str2.IsNullOrEmpty())
+							if (!isClosing && !style.IsNullOrEmpty())
 							{
-								foreach (Match kvp in styleKvpRegex.Match(str2))
+								foreach (Match kvp in styleKvpRegex.Match(style))
 								{
 									string k = kvp.Groups[1].ToLowerInvariant();
 									string v = kvp.Groups[2];
@@ -1040,12 +1040,12 @@ namespace Brivizo.Text
 										// so the value is ignored.
 										if (unitIndex > 0)
 										{
-											string unit = v.Substring(0, unitIndex).Trim();
-											string unitType = v.Substring(unitIndex).Trim().ToLowerInvariant();
+											string number = v.Substring(0, unitIndex).Trim();
+											string unit = v.Substring(unitIndex).Trim().ToLowerInvariant();
 											// A value with no unit, or with "pt", is accepted.
 											// Values in em, px or %, and sizes of zero or less,
 											// which a size tag cannot hold, are ignored.
-											if (Calc.TryParseNumber(unit, out size) && size > 0 && (unitType == "pt" || (unitType != "em" && unitType != "px" && unitType != "%")))
+											if (Calc.TryParseNumber(number, out size) && size > 0 && (unit == "pt" || (unit != "em" && unit != "px" && unit != "%")))
 											{
 												sizeString = Tag.FormatSize(size);
 											}
@@ -1068,30 +1068,30 @@ namespace Brivizo.Text
 								}
 							}
 
-							str1 = str1.ToLowerInvariant();
-							switch (str1)
+							tagName = tagName.ToLowerInvariant();
+							switch (tagName)
 							{
 								case "b":
 								case "strong":
 									{
-										tag = new Tag(str1, TagType.Bold, isClosing, index, sizeString, colorHex);
+										tag = new Tag(tagName, TagType.Bold, isClosing, index, sizeString, colorHex);
 										break;
 									}
 								case "i":
 								case "em":
 									{
-										tag = new Tag(str1, TagType.Italic, isClosing, index, sizeString, colorHex);
+										tag = new Tag(tagName, TagType.Italic, isClosing, index, sizeString, colorHex);
 										break;
 									}
 								case "u":
 									{
-										tag = new Tag(str1, TagType.Underline, isClosing, index, sizeString, colorHex);
+										tag = new Tag(tagName, TagType.Underline, isClosing, index, sizeString, colorHex);
 										break;
 									}
 								case "span":
 								case "font":
 									{
-										tag = new Tag(str1, TagType.None, isClosing, index, sizeString, colorHex);
+										tag = new Tag(tagName, TagType.None, isClosing, index, sizeString, colorHex);
 										break;
 									}
 							}

@@ -899,8 +899,8 @@ namespace Brivizo.Text
 				default:
 					// Any other type is written as its number with at least two digits, so 5
 					// becomes "^mx05"; negative values are clamped to 0.
-					int pre26 = Math.Max(0, (int)Type);
-					return "^mx" + (pre26 < 10 ? "0" + pre26.ToStringInvariant() : pre26.ToStringInvariant());
+					int code = Math.Max(0, (int)Type);
+					return "^mx" + (code < 10 ? "0" + code.ToStringInvariant() : code.ToStringInvariant());
 			}
 		}
 
