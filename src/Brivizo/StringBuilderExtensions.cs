@@ -10,7 +10,7 @@ namespace Brivizo {
         /// Cached decimal text for 0 through 255, indexed by value, so small numbers and every
         /// two-digit chunk are appended without building a new string.
         /// </summary>
-        internal static string[] ByteStrings = Enumerable.Range(0, 256).Select(i => i.ToStringInvariant() as string).ToArray();
+        internal static string[] ByteStrings = Enumerable.Range(0, 256).Select(i => i.ToStringInvariant()).ToArray();
 
         #region Int and UInt
 

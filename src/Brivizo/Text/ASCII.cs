@@ -70,7 +70,7 @@ namespace Brivizo.Text
                 }
                 else
                 {
-                    ch[j] = (char)'?';
+                    ch[j] = '?';
                 }
             }
 

@@ -265,7 +265,7 @@ namespace Brivizo.Text
 					case MarkupType.Color:
 						if (reset)
 						{
-							return new MarkupTag((MarkupType)(MarkupType.Color | MarkupType.Reset), index: index);
+							return new MarkupTag(MarkupType.Color | MarkupType.Reset, index: index);
 						}
 						else if (index + Markup.ColorLength >= str.Length)
 						{
@@ -282,7 +282,7 @@ namespace Brivizo.Text
 					case MarkupType.Size:
 						if (reset)
 						{
-							return new MarkupTag((MarkupType)(MarkupType.Size | MarkupType.Reset), index: index);
+							return new MarkupTag(MarkupType.Size | MarkupType.Reset, index: index);
 						}
 						else if (index + Markup.SizeLength >= str.Length)
 						{
@@ -743,7 +743,7 @@ namespace Brivizo.Text
 		{
 			// Channels are scaled down to 7 bits, so a value read back can differ from the one
 			// written. For example, 128 becomes 63, which reads back as 127.
-			return (char)((int)(value / 255.0 * (int)127) & 127);
+			return (char)((int)(value / 255.0 * 127) & 127);
 		}
 
 		/// <summary>
