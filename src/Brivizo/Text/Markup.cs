@@ -238,17 +238,15 @@ namespace Brivizo.Text
 			}
 			else
 			{
-				MarkupType v = type;
 				// The Reset bit is stripped so that one switch handles both set and reset forms.
 				// Type chars that match no case return null and are treated as plain text.
 				bool reset = (type & MarkupType.Reset) != 0;
 				if (reset)
 				{
 					type = (MarkupType)(((int)type) & ~(int)MarkupType.Reset);
-					v = type;
 				}
 
-				switch (v)
+				switch (type)
 				{
 					case MarkupType.ResetAll:
 					case MarkupType.Bold:
@@ -301,13 +299,11 @@ namespace Brivizo.Text
 							m = (byte)(m & ~0x40);
 							if (isWholeNumber)
 							{
-								int i = (m << 7) | b;
-								return new MarkupTag(MarkupType.Size, size: i, index: index);
+								return new MarkupTag(MarkupType.Size, size: (m << 7) | b, index: index);
 							}
 							else
 							{
-								double d = b + m / (double)0x40;
-								return new MarkupTag(MarkupType.Size, size: d, index: index);
+								return new MarkupTag(MarkupType.Size, size: b + m / (double)0x40, index: index);
 							}
 						}
 				}
