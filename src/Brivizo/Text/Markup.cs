@@ -438,11 +438,11 @@ namespace Brivizo.Text
 										if ((t = GetHexValue(str, i + 3)) == null)
 											continue;
 
-										if (t.Value == 8)
+										if ((MarkupType)t.Value == MarkupType.Color)
 										{
 											ColorToCode(str, cpy, ref i, ref last, 4);
 										}
-										else if (t.Value == 16)
+										else if ((MarkupType)t.Value == MarkupType.Size)
 										{
 											SizeToCode(str, cpy, ref i, ref last, 4, maxSize);
 										}

@@ -253,7 +253,7 @@ namespace Brivizo.Text
 					{ i += 1; }
 					endOfLastMarkup = i + 1;
 				}
-				else if (str[i] == '\x06') // Markup Code Start
+				else if (str[i] == Markup.StartChar) // Markup Code Start
 				{
 					// Markup.Read returns null when the marker is not a readable tag; the marker
 					// then stays in the pending text and is copied through as an ordinary
@@ -851,7 +851,7 @@ namespace Brivizo.Text
 			{ return Markup.Color(Color); }
 			// Only the low three bits (bold, italic, underline) are kept, plus 64 when Reset is
 			// set.
-			return Markup.Write((MarkupType)(((int)Type & 7) | (Reset ? 64 : 0)));
+			return Markup.Write((MarkupType)(((int)Type & (int)MarkupType.BoldItalicUnderline) | (Reset ? (int)MarkupType.Reset : 0)));
 		}
 
 		/// <summary>

@@ -64,7 +64,7 @@ namespace Brivizo.Text
                 var c = text[i];
                 // A markup tag is skipped whole, so its characters stay inside the current word
                 // run instead of splitting it.
-                if (allowMarkup && c == '\u0006')
+                if (allowMarkup && c == Markup.StartChar)
                 {
                     var tag = Markup.Read(text, i);
                     if (tag != null)

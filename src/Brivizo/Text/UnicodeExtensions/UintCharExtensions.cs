@@ -7,7 +7,7 @@ namespace Brivizo.Text.UnicodeExtensions
         /// </summary>
         public static bool IsMarkup(this uint chr)
         {
-            return chr == 6u;
+            return chr == Markup.StartChar;
         }
 
         // Control code subset of the ISO-8859-1 superset character encoding
