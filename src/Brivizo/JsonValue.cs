@@ -952,8 +952,8 @@ public class JsonValue : IJsonStreamWriter, IConvertible, IEquatable<JsonValue>
 				return list;
 			}
 			List<object> arr = new List<object>();
-			foreach(var kvp in Values) {
-				arr.Add(kvp.ToRawValue());
+			foreach(var item in Values) {
+				arr.Add(item.ToRawValue());
 			}
 			return arr;
 		}
@@ -1329,12 +1329,12 @@ public class JsonValue : IJsonStreamWriter, IConvertible, IEquatable<JsonValue>
 		}
 		// A non-JsonValue argument is converted through ConversionMap. An unmapped type is never
 		// equal.
-		if(!TryConvertValue(obj, out object obj2)) {
+		if(!TryConvertValue(obj, out object mapped)) {
 			return false;
 		}
-		// convertValue:false is used because obj2 is already converted. The == operator then calls
+		// convertValue:false is used because mapped is already converted. The == operator then calls
 		// back into Equals(JsonValue).
-		return new JsonValue(obj2, convertValue:false) == this;
+		return new JsonValue(mapped, convertValue:false) == this;
 	}
 	public bool Equals(JsonValue other) {
 		if(objRef != null) {
@@ -2091,13 +2091,13 @@ public class JsonValue : IJsonStreamWriter, IConvertible, IEquatable<JsonValue>
 			result = null;
 			return true;
 		}
-		Type type1;
+		Type lookupType;
 		if(value is Enum) {
-			type1 = typeof(Enum);
+			lookupType = typeof(Enum);
 		} else {
-			type1 = value.GetType();
+			lookupType = value.GetType();
 		}
-		if(JsonValue.ConversionMap.TryGetValue(type1, out var func)) {
+		if(JsonValue.ConversionMap.TryGetValue(lookupType, out var func)) {
 			result = func(value);
 			return true;
 		}
