@@ -324,11 +324,11 @@ namespace Brivizo.Serialization
                 if (!json[pos].IsAsciiLetter(false)) break;
                 pos++;
             }
-            var w = json.Substring(wordStart, pos - wordStart);
-            if (w == "true") return true;
-            if (w == "false") return false;
-            if (w == "null") return null;
-            throw new InvalidJsonException(pos, "Unknown word " + w + " in ParseWord");
+            var word = json.Substring(wordStart, pos - wordStart);
+            if (word == "true") return true;
+            if (word == "false") return false;
+            if (word == "null") return null;
+            throw new InvalidJsonException(pos, "Unknown word " + word + " in ParseWord");
         }
 
         /// <summary>
@@ -471,10 +471,10 @@ namespace Brivizo.Serialization
                 }
                 else
                 {   // Array of Values/structs
-                    var invokeParam0 = addMethod.GetParameterTypes()[0];
+                    var addParamType = addMethod.GetParameterTypes()[0];
                     // Scalars are converted to the Add parameter type, so a JSON number, which is
                     // parsed as a double, can fill an int list.
-                    addMethod.Invoke(list, new[] {ChangeType(item, invokeParam0)});
+                    addMethod.Invoke(list, new[] {ChangeType(item, addParamType)});
                 }
             }
             return list;
@@ -534,7 +534,7 @@ namespace Brivizo.Serialization
         /// </summary>
         public static object ConvertDictionary(Dictionary<string, object> jsNode, Type type, Type itemType)
         {
-            var list = Activator.CreateInstance(type); // Use reflection to create an instance of type <T> (or newType)
+            var result = Activator.CreateInstance(type); // Use reflection to create an instance of type <T> (or newType)
             var canCreateItem = itemType.HasDefaultConstructor(); // Get item constructor
             var addMethod = type.GetInstanceMethod("Add"); // Get Add method
             foreach (var kp in jsNode)
@@ -555,14 +555,14 @@ namespace Brivizo.Serialization
                         if (itemType == typeof (object)) // Determine type without knowing item type in advance
                         {
                             Type[] invokeParamType = addMethod.GetParameterTypes();
-                            addMethod.Invoke(list,
+                            addMethod.Invoke(result,
                                 new object[] {ChangeType(key, invokeParamType[0]), item});
                         }
                         else
                         {
                             Type[] invokeParamType = addMethod.GetParameterTypes();
                             var newItemType = itemType.GetGenericArguments()[0];
-                            addMethod.Invoke(list,
+                            addMethod.Invoke(result,
                                 new[]
                                 {
                                     ChangeType(key, invokeParamType[0]),
@@ -578,7 +578,7 @@ namespace Brivizo.Serialization
                         {
                             var args = newType.GetGenericArguments();
                             if (args[0] == typeof (string)) // Check first argument for type string
-                                addMethod.Invoke(list,
+                                addMethod.Invoke(result,
                                     new[]
                                     {
                                         ChangeType(key, invokeParamType[0]),
@@ -587,7 +587,7 @@ namespace Brivizo.Serialization
                         }
                         else
                         {
-                            addMethod.Invoke(list,
+                            addMethod.Invoke(result,
                                 new[]
                                 {
                                     ChangeType(key, invokeParamType[0]),
@@ -600,11 +600,11 @@ namespace Brivizo.Serialization
                 {
                     Type[] invokeParamType = addMethod.GetParameterTypes();
                     // Both key (string) and item (object) are simple values, invoke the add method as usual
-                    addMethod.Invoke(list,
+                    addMethod.Invoke(result,
                         new[] {ChangeType(key, invokeParamType[0]), ChangeType(item, invokeParamType[1])});
                 }
             }
-            return list;
+            return result;
         }
 
         /// <summary>
