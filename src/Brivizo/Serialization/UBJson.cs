@@ -66,15 +66,15 @@ namespace Brivizo.Serialization
             }
             if (needsIntegerCheck)
             {
-                JsonValue val0 = ReadValue(reader, settings, type);
+                JsonValue value = ReadValue(reader, settings, type);
                 // The check runs on a double copy, but the value returned keeps the type it was
                 // read as.
-                double val = (double)val0;
-                if (Calc.Truncate(val) != val)
+                double number = (double)value;
+                if (Calc.Truncate(number) != number)
                 {
-                    throw new InvalidJsonException("Unexpected ubjson value " + val.ToStringInvariant() + ", expected integer.");
+                    throw new InvalidJsonException("Unexpected ubjson value " + number.ToStringInvariant() + ", expected integer.");
                 }
-                return val0;
+                return value;
             }
             else
             {
@@ -442,19 +442,19 @@ namespace Brivizo.Serialization
             {
                 // For objects the shared type applies to the values; each key still starts with
                 // its own length marker.
-                UBJType keyType = (UBJType)reader.ReadByte();
-                switch (keyType)
+                UBJType valueType = (UBJType)reader.ReadByte();
+                switch (valueType)
                 {
                     case UBJType.Count:
                     case UBJType.Type:
                     case UBJType.ArrayClose:
                     case UBJType.ObjectClose:
-                        throw new InvalidJsonException("Unexpected ubjson type " + keyType.GetName<UBJType>() + ", expected Null, True, False, integer, float, HighPrecision, Char, String, ArrayOpen, or ObjectOpen.");
+                        throw new InvalidJsonException("Unexpected ubjson type " + valueType.GetName<UBJType>() + ", expected Null, True, False, integer, float, HighPrecision, Char, String, ArrayOpen, or ObjectOpen.");
                 }
                 keyLenType = (UBJType)reader.ReadByte();
                 if (keyLenType != UBJType.Count)
                 {
-                    throw new InvalidJsonException("Unexpected ubjson type " + keyType.GetName<UBJType>() + ", expected Count.");
+                    throw new InvalidJsonException("Unexpected ubjson type " + valueType.GetName<UBJType>() + ", expected Count.");
                 }
                 int count = (int)Calc.Truncate((double)ReadInteger(reader, settings));
                 if (count == 0)
@@ -468,14 +468,14 @@ namespace Brivizo.Serialization
                 ReflectableDict<string, JsonValue> obj = new ReflectableDict<string, JsonValue>();
                 for (int i = 0; i < count; i++)
                 {
-                    UBJType valueType = (UBJType)reader.ReadByte();
-                    // valueType holds the key length marker here, and keyType is the shared value
+                    UBJType entryKeyLenType = (UBJType)reader.ReadByte();
+                    // entryKeyLenType holds the key length marker here, and valueType is the shared value
                     // type passed through.
-                    Tuple < string, JsonValue > t = ReadObjectEntry(reader, settings, valueType, true, keyType);
-                    if (!(t.Item2 is null))
+                    Tuple < string, JsonValue > entry = ReadObjectEntry(reader, settings, entryKeyLenType, true, valueType);
+                    if (!(entry.Item2 is null))
                     {
                         // When a key appears twice, the later value replaces the earlier one.
-                        obj[t.Item1] = t.Item2;
+                        obj[entry.Item1] = entry.Item2;
                     }
                 }
                 return new JObject(obj);
@@ -494,11 +494,11 @@ namespace Brivizo.Serialization
                 ReflectableDict<string, JsonValue> obj = new ReflectableDict<string, JsonValue>();
                 for (int i = 0; i < count; i++)
                 {
-                    UBJType valueType = (UBJType)reader.ReadByte();
-                    Tuple < string, JsonValue > t = ReadObjectEntry(reader, settings, valueType, true);
-                    if (!(t.Item2 is null))
+                    UBJType entryKeyLenType = (UBJType)reader.ReadByte();
+                    Tuple < string, JsonValue > entry = ReadObjectEntry(reader, settings, entryKeyLenType, true);
+                    if (!(entry.Item2 is null))
                     {
-                        obj[t.Item1] = t.Item2;
+                        obj[entry.Item1] = entry.Item2;
                     }
                 }
                 return new JObject(obj);
