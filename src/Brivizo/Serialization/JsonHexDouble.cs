@@ -82,10 +82,10 @@ namespace Brivizo.Serialization
         {
             var temp = bytes;
             temp.WriteDouble(value, 0, Endian.Little);
-            var _hex = hex;
-            _hex.Clear();
-            _hex.AppendHex(temp, 0, numBytes);
-            return _hex.ToString();
+            var builder = hex;
+            builder.Clear();
+            builder.AppendHex(temp, 0, numBytes);
+            return builder.ToString();
         }
 
         public static implicit operator double(JsonHexDouble v) { return v.Value; }
@@ -162,10 +162,10 @@ namespace Brivizo.Serialization
         {
             var temp = bytes;
             temp.WriteSingle(value, 0, Endian.Little);
-            var _hex = hex;
-            _hex.Clear();
-            _hex.AppendHex(temp, 0, numBytes);
-            return _hex.ToString();
+            var builder = hex;
+            builder.Clear();
+            builder.AppendHex(temp, 0, numBytes);
+            return builder.ToString();
         }
 
         public static implicit operator float(JsonHexFloat v) { return v.Value; }
