@@ -666,7 +666,7 @@ namespace Brivizo.Serialization
             }
             else
             {
-                JsonValue list = val.IsArray ? val : (JsonValue) null;
+                JsonValue list = val.IsArray ? val : null;
                 if (list != null)
                 {
                     JsonArrayToString(str, list, ref indent, space);
