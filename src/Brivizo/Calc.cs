@@ -672,14 +672,14 @@ namespace Brivizo {
                 return true;
             }
 
-            var nibble2_ = CharHexToByte( str, offset + 1 );
+            var nextNibble = CharHexToByte( str, offset + 1 );
 
-            if ( nibble2_ > 0xF ) {
+            if ( nextNibble > 0xF ) {
                 number = (Byte) nibble;
                 return true;
             }
 
-            number = (Byte) ((nibble << 4) | nibble2_);
+            number = (Byte) ((nibble << 4) | nextNibble);
             return true;
         }
 
@@ -702,22 +702,22 @@ namespace Brivizo {
 				throw new ArgumentOutOfRangeException( "maxHexLength", "TryParseHex can't parse hexadecimal strings of length greater than 8." );
 
             var i = offset;
-            var h = 0;
-            var b = hexCharValues;
+            var digitCount = 0;
+            var digits = hexCharValues;
 			// Collects digits until maxHexLength is reached, the string ends, or a non-hex
 			// character appears.
-			while ( h < maxHexLength && i < str.Length ) { 
+			while ( digitCount < maxHexLength && i < str.Length ) { 
                 Byte hexbyte = (Byte) CharHexToByte( str, i );
 				if ( hexbyte > 0xF )
 					break;
-				b[ h ] = hexbyte;
-                ++h;
+				digits[ digitCount ] = hexbyte;
+                ++digitCount;
                 ++i;
 			}
 
 			// Fails when no digit was read, or when exact size was requested and fewer than
 			// maxHexLength digits were found.
-			if ( h == 0 || (matchExactSize && h < maxHexLength) ) {
+			if ( digitCount == 0 || (matchExactSize && digitCount < maxHexLength) ) {
 				number = 0;
 				return false;
 			}
@@ -725,11 +725,11 @@ namespace Brivizo {
 			// Big endian reads the digits as one ordinary number: the last digit is the lowest
 			// nibble. Example: "1A3" gives 0x1A3.
 			if ( endian == Endian.Big ) {
-				var i2 = 0;
+				var shift = 0;
 				var accum = 0;
-				for ( var i3 = h - 1; i3 >= 0; --i3 ) {
-					accum |= b[ i3 ] << i2;
-					i2 += 4;
+				for ( var j = digitCount - 1; j >= 0; --j ) {
+					accum |= digits[ j ] << shift;
+					shift += 4;
 				}
 				number = accum;
 				return true;
@@ -738,16 +738,16 @@ namespace Brivizo {
 				// the top byte. Example: "AABB" gives 0xBBAA0000. An odd leftover first digit
 				// becomes a byte by itself.
 				var accum = 0;
-				var v = 24;
-				for ( var i2 = h - 1; i2 >= 0; i2 -= 2 ) {
+				var shift = 24;
+				for ( var j = digitCount - 1; j >= 0; j -= 2 ) {
 					int nibbles;
-					if ( (i2 - 1) < 0 )
-						nibbles = b[ i2 ];
+					if ( (j - 1) < 0 )
+						nibbles = digits[ j ];
 					else
-						nibbles = (b[ i2 - 1 ] << 4) | b[ i2 ];
+						nibbles = (digits[ j - 1 ] << 4) | digits[ j ];
 
-					accum |= nibbles << v;
-					v -= 8;
+					accum |= nibbles << shift;
+					shift -= 8;
 				}
 				number = accum;
 				return true;
