@@ -44,9 +44,9 @@ public readonly struct Point : IJsonStreamWriter, IEquatable<Point>, IMappable<P
 
 		// Keys are case-sensitive; any key other than "x" or "y" rejects the whole object, and a
 		// repeated key keeps its last value.
-		foreach (var obj in reader.ReadObject())
+		foreach (var pair in reader.ReadObject())
 		{
-			switch (obj.Key)
+			switch (pair.Key)
 			{
 				case "x":
 				{

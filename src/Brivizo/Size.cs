@@ -131,11 +131,11 @@ namespace Brivizo
 			if (!reader.IsObject ())
 				throw new StreamingJsonTempException ();
 			
-			bool width = false, height = false;
-			foreach (var obj in reader.ReadObject ()) {
-				switch (obj.Key) {
+			bool gotWidth = false, gotHeight = false;
+			foreach (var pair in reader.ReadObject ()) {
+				switch (pair.Key) {
 				case "width":
-					width = true;
+					gotWidth = true;
 					if (!reader.IsInteger ())
 						throw new StreamingJsonTempException ();
 					// The cast to int is unchecked, so values outside the int range keep only
@@ -143,7 +143,7 @@ namespace Brivizo
 					Width = (int)reader.ReadInt64 ();
 					break;
 				case "height":
-					height = true;
+					gotHeight = true;
 					if (!reader.IsInteger ())
 						throw new StreamingJsonTempException ();
 					Height = (int)reader.ReadInt64 ();
@@ -152,7 +152,7 @@ namespace Brivizo
 					throw new StreamingJsonTempException ();
 				}
 			}
-			if (!width || !height)
+			if (!gotWidth || !gotHeight)
 				throw new StreamingJsonTempException ();
 		}
 

@@ -132,11 +132,11 @@ namespace Brivizo
 			if (!reader.IsObject ())
 				throw new StreamingJsonTempException ();
 			
-			bool width = false, height = false;
-			foreach (var obj in reader.ReadObject ()) {
-				switch (obj.Key) {
+			bool gotWidth = false, gotHeight = false;
+			foreach (var pair in reader.ReadObject ()) {
+				switch (pair.Key) {
 				case "width":
-					width = true;
+					gotWidth = true;
 					// Any JSON number is accepted here, including integers, unlike Size, which
 					// requires an integer.
 					if (!reader.IsNumber ())
@@ -144,7 +144,7 @@ namespace Brivizo
 					Width = reader.ReadDouble ();
 					break;
 				case "height":
-					height = true;
+					gotHeight = true;
 					if (!reader.IsNumber ())
 						throw new StreamingJsonTempException ();
 					Height = reader.ReadDouble ();
@@ -153,7 +153,7 @@ namespace Brivizo
 					throw new StreamingJsonTempException ();
 				}
 			}
-			if (!width || !height)
+			if (!gotWidth || !gotHeight)
 				throw new StreamingJsonTempException ();
 		}
 

@@ -89,15 +89,15 @@ namespace Brivizo
       }
       else 
       {
-        var has_v = false;
+        var gotDate = false;
         foreach (var kv in reader.ReadObject())
         {
           if (kv.Key != "date") { throw new Brivizo.Serialization.Streaming.StreamingJsonTempException(); }
-          has_v = true;
+          gotDate = true;
           if (!reader.IsString()) { throw new Brivizo.Serialization.Streaming.StreamingJsonTempException(); }
           value = ParseValue(reader.ReadString(false));
         }
-        if (!has_v) throw new Brivizo.Serialization.Streaming.StreamingJsonTempException();
+        if (!gotDate) throw new Brivizo.Serialization.Streaming.StreamingJsonTempException();
       }
     }
     public void WriteJson(Brivizo.Serialization.Streaming.IJsonWriter writer) // ToJson
