@@ -118,11 +118,11 @@ namespace Brivizo
 
     public string ToLocalString()
     {
-      var startTime = new System.DateTime((long)this.value * 10000, DateTimeKind.Utc);
-      startTime = startTime.ToLocalTime();
+      var dateTime = new System.DateTime((long)this.value * 10000, DateTimeKind.Utc);
+      dateTime = dateTime.ToLocalTime();
       // The local offset is written after a literal "GMT", for example "Mon, 01 Jan 2024 14:00:00
       // GMT+02:00". ParseValue's fallback format accepts this same shape.
-      return startTime.ToString("ddd, dd MMM yyyy HH':'mm':'ss 'GMT'zzz", System.Globalization.CultureInfo.InvariantCulture);
+      return dateTime.ToString("ddd, dd MMM yyyy HH':'mm':'ss 'GMT'zzz", System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public string ToHttpDateString() => ToUtcString();
@@ -212,9 +212,9 @@ namespace Brivizo
       if (obj == null) return false;
       // This matches only a boxed UtcDate; any other type fails the "as" conversion and compares
       // unequal.
-      UtcDate? objAsPart = obj as UtcDate?;
-      if (objAsPart == null) return false;
-      else return ((UtcDate)objAsPart).value == this.value;
+      UtcDate? other = obj as UtcDate?;
+      if (other == null) return false;
+      else return ((UtcDate)other).value == this.value;
     }
     public bool Equals(UtcDate b)
     {

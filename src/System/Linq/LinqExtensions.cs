@@ -13,11 +13,11 @@ namespace System.Linq {
             if (predicate == null)
                 throw new ArgumentNullException("predicate");
 
-            int r = 0;
+            int index = 0;
             foreach (var item in items) {
                 if (predicate(item))
-                    return r;
-                r++;
+                    return index;
+                index++;
             }
 
             return -1;

@@ -130,11 +130,11 @@ namespace System.Reflection {
         }
 
         public static Type[] GetParameterTypes (this MethodInfo p) {
-            var ips = p.GetParameters();
-            var result = new Type[ips.Length];
+            var parameters = p.GetParameters();
+            var result = new Type[parameters.Length];
 
-            for (int i = 0; i < ips.Length; i++)
-                result[i] = ips[i].ParameterType;
+            for (int i = 0; i < parameters.Length; i++)
+                result[i] = parameters[i].ParameterType;
             return result;
         }
 
