@@ -868,16 +868,14 @@ namespace Brivizo {
 
         public static Fix53 Abs( Fix53 value ) {
             var mul = value.Raw < 0L ? -1L : 1L;
-            var raw = value.Raw * mul;
-            return new Fix53( raw, true );
+            return new Fix53( value.Raw * mul, true );
         }
 
         public static Fix53 Floor( Fix53 value ) {
             // Values below this bound throw OverflowException before the mask is applied.
             if ( value.Raw < -9007199252643840L )
                 throw new OverflowException();
-            var raw = value.Raw & Fix53FloorMask;
-            return new Fix53( raw, true );
+            return new Fix53( value.Raw & Fix53FloorMask, true );
         }
 
         public static Fix53 Ceiling( Fix53 value ) {

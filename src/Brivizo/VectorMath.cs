@@ -46,8 +46,7 @@ namespace Brivizo
         /// </summary>
         public static double AbsAngleBetween(Vector2 v1, Vector2 v2)
         {
-            double angle = Math.Acos(Vector2.Dot(v1, v2) / (v1.Length() * v2.Length()));
-            return angle;
+            return Math.Acos(Vector2.Dot(v1, v2) / (v1.Length() * v2.Length()));
         }
 
         /// <summary>
@@ -55,8 +54,7 @@ namespace Brivizo
         /// </summary>
         public static double AbsAngleBetweenUnit(Vector2 v1, Vector2 v2)
         {
-            double angle = Math.Acos(Vector2.Dot(v1, v2));
-            return angle;
+            return Math.Acos(Vector2.Dot(v1, v2));
         }
 
         /// <summary>

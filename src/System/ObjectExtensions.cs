@@ -80,8 +80,7 @@ namespace System
 				{
 					// Reference types that implement IFormattable get a null format and the
 					// invariant culture.
-					var fmt = ((IFormattable)obj).ToString(null, CultureInfo.InvariantCulture);
-					return fmt;
+					return ((IFormattable)obj).ToString(null, CultureInfo.InvariantCulture);
 				}
 			}
 			// Types that are not IFormattable use their own ToString, which may still depend on

@@ -180,13 +180,11 @@ namespace System.Reflection {
         }
 
         public static PropertyInfo GetInstanceProperty(this Type type, string name, bool ignoreCase = false) {
-            var bindingAttr = BindingFlags.Instance | BindingFlags.Public;
-            return type.GetProperty(name, bindingAttr, ignoreCase);
+            return type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public, ignoreCase);
         }
 
         public static MethodInfo GetInstanceMethod(this Type type, string name, bool ignoreCase = false) {
-            var bindingAttr = BindingFlags.Instance | BindingFlags.Public;
-            return type.GetMethod(name, bindingAttr, ignoreCase);
+            return type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public, ignoreCase);
         }
 
         public static MethodInfo GetMethod(this Type type, string name, bool ignoreCase) {
