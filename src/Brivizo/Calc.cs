@@ -1002,7 +1002,7 @@ namespace Brivizo {
 
         public static Fix53 PowFix( Fix53 value, Int32 exponent ) {
             // A raw value of 2097152 is one whole unit, and one to any power is itself.
-            if ( value.Raw == 2097152L )
+            if ( value.Raw == Fix53.One.Raw )
                 return value;
             if ( value.Raw == Fix53.MinusOne.Raw )
                 return new Fix53( Math.Pow( -1, exponent ), false );
@@ -1024,7 +1024,7 @@ namespace Brivizo {
                                     (Double) (
                                             BigInteger.Pow( new BigInteger( value.Raw ), exponent )
                                             /
-                                            BigInteger.Pow( new BigInteger( 2097152L ), exponent - 1 ))
+                                            BigInteger.Pow( new BigInteger( Fix53.One.Raw ), exponent - 1 ))
                                     , true );
             }
         }

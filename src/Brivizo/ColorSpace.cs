@@ -14,10 +14,10 @@ public static class ColorSpace
     /// </summary>
     public const double InvGamma = 0.45454545454545453;
 
-    private static readonly Vector2 vec2Gamma = new Vector2(2.2);
-    private static readonly Vector3 vec3Gamma = new Vector3(2.2);
-    private static readonly Vector2 vec2GammaInv = new Vector2(0.45454545454545453);
-    private static readonly Vector3 vec3GammaInv = new Vector3(0.45454545454545453);
+    private static readonly Vector2 vec2Gamma = new Vector2(Gamma);
+    private static readonly Vector3 vec3Gamma = new Vector3(Gamma);
+    private static readonly Vector2 vec2GammaInv = new Vector2(InvGamma);
+    private static readonly Vector3 vec3GammaInv = new Vector3(InvGamma);
     private static readonly Vector2 vec2SrgbThreshold = new Vector2(0.04045);
     private static readonly Vector2 vec2SrgbPow = new Vector2(2.4);
     private static readonly Vector3 vec3SrgbThreshold = new Vector3(0.04045);
