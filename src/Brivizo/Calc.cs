@@ -404,7 +404,7 @@ namespace Brivizo {
         public static Int32 Max( Int32 arg0, Int32 arg1 ) => arg0 > arg1 ? arg0 : arg1;
 
         public static SByte Max( params SByte[] args ) {
-            SByte result = -128;
+            SByte result = SByte.MinValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] > result ) {
                     result = args[i];
@@ -419,7 +419,7 @@ namespace Brivizo {
         public static SByte Max( SByte arg0, SByte arg1 ) => arg0 > arg1 ? arg0 : arg1;
 
         public static Int16 Max( params Int16[] args ) {
-            Int16 result = -32768;
+            Int16 result = Int16.MinValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] > result ) {
                     result = args[i];
@@ -465,7 +465,7 @@ namespace Brivizo {
         /// their type's largest value for an empty array.
         /// </summary>
         public static Byte Min( params Byte[] args ) {
-            Byte result = 255;
+            Byte result = Byte.MaxValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] < result ) {
                     result = args[i];
@@ -526,7 +526,7 @@ namespace Brivizo {
         public static Int32 Min( Int32 arg0, Int32 arg1 ) => arg0 < arg1 ? arg0 : arg1;
 
         public static SByte Min( params SByte[] args ) {
-            SByte result = 127;
+            SByte result = SByte.MaxValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] < result ) {
                     result = args[i];
@@ -541,7 +541,7 @@ namespace Brivizo {
         public static SByte Min( SByte arg0, SByte arg1 ) => arg0 < arg1 ? arg0 : arg1;
 
         public static Int16 Min( params Int16[] args ) {
-            Int16 result = 32767;
+            Int16 result = Int16.MaxValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] < result ) {
                     result = args[i];
@@ -556,7 +556,7 @@ namespace Brivizo {
         public static Int16 Min( Int16 arg0, Int16 arg1 ) => arg0 < arg1 ? arg0 : arg1;
 
         public static UInt32 Min( params UInt32[] args ) {
-            UInt32 result = 4294967295;
+            UInt32 result = UInt32.MaxValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] < result ) {
                     result = args[i];
@@ -571,7 +571,7 @@ namespace Brivizo {
         public static UInt32 Min( UInt32 arg0, UInt32 arg1 ) => arg0 < arg1 ? arg0 : arg1;
 
         public static UInt16 Min( params UInt16[] args ) {
-            UInt16 result = 65535;
+            UInt16 result = UInt16.MaxValue;
             for ( var i = 0; i < args.Length; i++ ) {
                 if ( args[i] < result ) {
                     result = args[i];
