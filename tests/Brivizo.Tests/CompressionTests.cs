@@ -95,6 +95,17 @@ namespace Brivizo.Tests
             again.Reset();
             again.Run(null);
             Assert.Equal(input.Data, again.Value.Result?.Data);
+
+            var data = Sample(50000);
+            var job = GZip.BeginDeflate(data);
+            int jobFinished = 0;
+            job.OnFinish += r => jobFinished++;
+            job.Tick();
+            job.Reset();
+            job.Run(null);
+            Assert.True(job.Done);
+            Assert.Equal(1, jobFinished);
+            Assert.Equal(data.Data, GZip.Inflate(job.Value.Result).Data);
         }
 
         [Fact]

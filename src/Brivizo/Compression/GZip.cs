@@ -158,6 +158,8 @@ namespace Brivizo.Compression
 			// bytes and finishes.
 			chunkCount = (int)Math.Ceiling((double)this.length / maxChunkSize);
 			end = offset + this.length;
+			// A restart begins again at the first chunk of the slice.
+			chunksProcessed = 0;
 
 			if(op == Operation.Deflate)
 			{
@@ -181,8 +183,8 @@ namespace Brivizo.Compression
 		int PushNextChunk()
 		{
 			// The last chunk is shorter when the length is not a multiple of 16384.
-			PushChunk(offset, Math.Min(end - offset, maxChunkSize), (chunksProcessed >= chunkCount - 1));
-			offset += maxChunkSize;
+			int chunkStart = offset + chunksProcessed * maxChunkSize;
+			PushChunk(chunkStart, Math.Min(end - chunkStart, maxChunkSize), (chunksProcessed >= chunkCount - 1));
 
 			chunksProcessed++;
 
